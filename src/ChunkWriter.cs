@@ -1,0 +1,109 @@
+namespace ixletor.MessageView
+{
+	/// <summary>
+	/// Writes the output as lines of data to a supplied stream
+	/// </summary>
+	internal class ChunkWriter
+	{
+		private System.IO.MemoryStream s;
+
+		// this block we are processing
+		private DecodedChunk onehold;
+
+		// pool of blocks which are pending decoding later
+		private System.Collections.Queue pending = new System.Collections.Queue();
+
+		/// <summary>
+		/// Empty constructor
+		/// </summary>
+		public ChunkWriter()
+		{
+		}
+
+		/// <summary>
+		/// Writes data to the new output venue
+		/// </summary>
+		/// <param name="output">the stream to write to</param>
+		/// <returns>the number of char written</returns>
+		/// <remarks>further calls to out contiue output to this new stream</remarks>
+		public int SetOutput(System.IO.MemoryStream output)
+		{
+			// reset the vars
+			s = output;
+
+			// continue to output the block
+			if(onehold != null)
+				return Write();
+
+			return 0;
+		}
+
+		/// <summary>
+		/// Overridden convenience to write to a buffer
+		/// </summary>
+		/// <param name="buffer">the buffer to write to</param>
+		/// <param name="offset">the start offset for the write</param>
+		/// <returns>the number of characters written</returns>
+		public int ProcessFrom(byte[] buffer, int offset)
+		{
+			return SetOutput(new System.IO.MemoryStream(buffer, offset, buffer.Length-offset));
+		}
+
+		/// <summary>
+		/// Gets some data to process and output
+		/// </summary>
+		/// <param name="chunk">The data to process</param>
+		/// <returns>the number of characters written</returns>
+		public int Push(DecodedChunk chunk)
+		{
+			// blocks are already waiting, queue behind them
+			if(pending.Count > 0)
+			{
+				// queue and ret
+				pending.Enqueue(chunk);
+				return 0;
+			}
+
+			// check we are ready for data
+			if(this.onehold == null)
+				this.onehold = chunk;
+			else
+				pending.Enqueue(chunk);
+
+			return Write();
+		}
+
+		#region private methods
+		private int Write()
+		{
+			// write any data left
+			int written = onehold.WriteTo(s);
+
+			// Stops at the first chunk that is not fully written and keeps it as onehold for the
+			// next SetOutput.
+			if(!onehold.HasRemaining)
+			{
+				// clear for use
+				onehold = null;
+
+				// keep writing queued blocks until one cannot be completely
+				// written or the queue is empty
+				while(pending.Count > 0)
+				{
+					onehold = (DecodedChunk)pending.Dequeue();
+					written += onehold.WriteTo(s);
+
+					// check we have stuff remaining
+					if(onehold.HasRemaining)
+						break;
+
+					// fully written, clear for use
+					onehold = null;
+				}
+			}
+
+			return written;
+		}
+		#endregion
+	}
+}

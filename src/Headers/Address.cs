@@ -1,0 +1,583 @@
+using System.Text.RegularExpressions;
+using System.Collections;
+using ixletor.MessageView.Headers.Params;
+
+namespace ixletor.MessageView.Headers
+{
+	/// <summary>
+	/// Represents a RFC822 address of either a recipient or an originator of a MimeMessageRFC822. An address can
+	/// either be a Group address or a simple Mailbox address.
+	/// </summary>
+	[System.Serializable]
+	public abstract class Address
+	{
+		internal string displayValue;
+
+		internal Address(string display)
+		{
+			if (display == null)
+			{
+				this.displayValue = string.Empty;
+			}
+			else
+			{
+				this.displayValue = display;
+			}
+		}
+
+		/// <summary>
+		/// Returns the display representation of an address if one is available. The display representation
+		/// is useful for showing in a GUI element, like in a message view, where the user usually would 
+		/// rather identify a mailbox address with first and last names, or maybe a nickname (IE: user@foo.com (John Doe)
+		/// or John.Doe@foo.com (John Doe), or John Doe)
+		/// </summary>
+		public string Display
+		{
+			get {return this.displayValue;}
+		}
+
+		public override string ToString()
+		{
+			return this.displayValue;
+		}
+	}
+
+	/// <summary>
+	/// Represents an Address that is a group. Such an address has the form "GroupName:user1@host1,user2@host2, ... userN@host>;"
+	/// This type of address indicates a group of possibly many other Mailbox addresses.
+	/// </summary>
+	[System.Serializable]
+	public sealed class Group : Address
+	{
+		private MailboxCollection list;
+
+		internal Group(string groupName, Mailbox[] list) : this(groupName, new MailboxCollection(list))
+		{
+			this.list = new MailboxCollection(list);
+		}
+
+		internal Group(string groupName, MailboxCollection list) : base(groupName)
+		{
+			this.list = list;
+		}
+
+		/// <summary>
+		/// Returns the collection of Mailbox addresses that belong to this group. 
+		/// The group name is accessed through the Display property.
+		/// </summary>
+		public MailboxCollection Mailboxes
+		{
+			get {return list;}
+		}
+
+	}
+
+	/// <summary>
+	/// Represents an Address that is a single mailbox. Such an address has the form "user@host" or "Display &lt;user@host&gt;".
+	/// </summary>
+	[System.Serializable]
+	public sealed class Mailbox : Address
+	{
+		private string address;
+
+		internal Mailbox(string address) : base(address)
+		{
+			this.address = (address == null) ? string.Empty : address;
+		}
+
+		internal Mailbox(string display, string address) : this(address)
+		{
+			if (display != null && display != string.Empty)
+			{
+				display = HeaderParser.DecodeMimeWords(display);
+			}
+
+			if (display != string.Empty)
+			{
+				base.displayValue = display;
+			}
+		}
+
+		/// <summary>
+		/// Returns the address of this particular mailbox in the form user@host.
+		/// The display representation of this mailbox is available through the Display property.
+		/// </summary>
+		public string Address
+		{
+			get {return address;}
+		}
+	}
+
+	/// <summary>
+	/// Represents a collection of Mailbox objects, whether they belong to a Group or from a From:, To:, CC:, or BCC:
+	/// Header.
+	/// </summary>
+	[System.Serializable]
+	public sealed class MailboxCollection : AddressCollectionBase
+	{
+		internal MailboxCollection(Mailbox[] list) : base(list)
+		{
+		}
+
+		public Mailbox this[int index]
+		{
+			get {return (Mailbox)InnerList[index];}
+		}
+	}
+
+	internal class Parser
+	{
+		protected string input;
+		protected int currentChar;
+		private int charIndex;
+		private int generalLength;
+
+		public Parser(string general)
+		{
+			this.input = general;
+			this.generalLength = general.Length;
+		}
+
+		public int ReadChar()
+		{
+			if (charIndex < generalLength)
+			{
+				return input[charIndex++];
+			}
+			return -1;
+		}
+
+		public int OutputStream()
+		{
+			SkipWhitespace();
+			if (charIndex < generalLength)
+			{
+				return input[charIndex];
+			}
+			return -1;
+		}
+
+		public string ReadDotAtom()
+		{
+			SkipWhitespace();
+
+			if (charIndex >= generalLength) return string.Empty;
+
+			int sStart = charIndex;
+			while (charIndex < generalLength && IsAtomChar(input[charIndex]))	
+			{
+				charIndex++;
+			}
+	
+			string atom = input.Substring(sStart, charIndex - sStart);
+			SkipWhitespace();
+
+			if (OutputStream() == '.')
+			{
+				charIndex++;
+				return atom + '.' + ReadDotAtom();
+			}
+			else 
+			{
+				return atom;
+			}
+		}
+
+		public string ReadAtom()
+		{
+			SkipWhitespace();
+
+			if (charIndex >= generalLength) return string.Empty;
+
+			int sStart = charIndex;
+			while (charIndex < generalLength && IsAtomCharSimple(input[charIndex]))	
+			{
+				charIndex++;
+			}
+
+			return input.Substring(sStart, charIndex - sStart);
+		}
+
+		public string ReadPhrase()
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			SkipWhitespace();
+			if (charIndex < generalLength && input[charIndex] == '\"')
+			{
+				sb.Append(ReadQuotedString());
+			}
+			else
+			{
+				sb.Append(ReadDotAtom());
+			}
+
+			if (sb.Length > 0) 
+			{
+				string nextPhrase = ReadPhrase();
+				if (nextPhrase.Length > 0)
+				{
+					return sb.Append(" " + nextPhrase).ToString();
+				}
+			}
+
+			return sb.ToString();
+		}
+
+		public string ReadQuotedString()
+		{
+			return ReadQuoted('\"');
+		}
+
+		public string ReadToken()
+		{
+			SkipWhitespace();
+
+			if (charIndex >= generalLength) return string.Empty;
+
+			int sStart = charIndex;
+			while (charIndex < generalLength && !char.IsWhiteSpace(input[charIndex]))	
+			{
+				charIndex++;
+			}
+			return input.Substring(sStart, charIndex - sStart);
+		}
+
+		public string ReadQuoted(int quote)
+		{
+			int pos = ++charIndex;
+			if (charIndex >= generalLength) return string.Empty;
+
+			while (charIndex < generalLength) 
+			{
+				currentChar = input[charIndex];
+				if (currentChar == quote) break;
+				if (currentChar == '\\')	// escape
+				{
+					charIndex++;
+				}
+				charIndex++;
+			}
+			return Regex.Unescape(input.Substring(pos, (charIndex++) - pos));
+		}
+
+		public bool ExpectChar(int expect, bool throwOnFail)
+		{
+			SkipWhitespace();
+			while ((charIndex < generalLength) && (input[charIndex] != expect))
+			{
+				charIndex++;
+			}
+			if ((charIndex < generalLength) && (input[charIndex] == expect))
+			{
+				charIndex++;
+				return true;
+			}
+			else if (throwOnFail)
+			{
+				throw new System.Exception();
+			}
+			else
+			{
+				return false;
+			}
+		}
+
+		public char ReadUntilAny(bool throwOnFail, params char[] expect)
+		{
+			SkipWhitespace();
+			while ((charIndex < generalLength) && (System.Array.IndexOf(expect, input[charIndex]) == -1))
+			{
+				charIndex++;
+			}
+			if ((charIndex < generalLength) && (System.Array.IndexOf(expect, input[charIndex]) > -1))
+			{
+				return input[charIndex++];
+			}
+			else if (throwOnFail)
+			{
+				throw new System.Exception();
+			}
+			else
+			{
+				return input[generalLength - 1];
+			}
+		}
+
+		protected void SkipWhitespace()
+		{
+			while (charIndex < generalLength && char.IsWhiteSpace(input[charIndex]))
+			{
+				charIndex++;
+			}
+
+			if (charIndex >= generalLength) return;
+
+			if (input[charIndex] == '(')
+			{
+				int level = 0;
+				while (charIndex < generalLength)
+				{
+					currentChar = input[charIndex];
+					if (currentChar == '(')	// descending
+					{
+						level++;
+					}
+					else if (currentChar == ')')	// ascending
+					{
+						level--;
+					}
+					else if (currentChar == '\\')	// escape
+					{
+						charIndex++;
+					}
+					charIndex++;
+					if (level == 0)
+					{
+						break;
+					}
+				}
+				SkipWhitespace();
+			}
+		}
+
+		private bool IsAtomChar(int chr)
+		{
+			return !IsTspecialOrCTL(chr) && !IsSpaceOrTab(chr) && !IsCChar(chr);
+		}
+
+		private bool IsAtomCharSimple(int chr)
+		{
+			return !IsTspecialSimpleOrCTL(chr) && !IsSpaceOrTab(chr) && !IsCChar(chr);
+		}
+
+		private bool IsTspecialOrCTL(int chr)
+		{
+			return (chr == '(' || 
+				chr == ')' || 
+				chr == '<' || 
+				chr == '>' || 
+				chr == '[' || 
+				chr == ']' || 
+				chr == ':' || 
+				chr == ';' || 
+				chr == '@' || 
+				chr == '\\' || 
+				chr == ',' || 
+				chr == '.' || 
+				chr == '"');
+		}
+
+		private bool IsTspecialSimpleOrCTL(int chr)
+		{
+			return (chr == '(' || 
+				chr == ')' || 
+				chr == '<' || 
+				chr == '>' || 
+				chr == '@' || 
+				chr == ',' || 
+				chr == ';' || 
+				chr == ':' || 
+				chr == '\\' || 
+				chr == '"' || 
+				chr == '/' || 
+				chr == '[' || 
+				chr == ']' || 
+				chr == '?' || 
+				chr == '=');
+		}
+
+		/// <summary>
+		/// Returns true if an octet is CTL
+		/// </summary>
+		private bool IsCChar(int chr)
+		{
+			return (chr >= 0 && chr <= 31);
+		}
+
+		private bool IsSpaceOrTab(int chr)
+		{
+			return (chr == ' ' || chr == '\t');
+		}
+	}
+
+	internal class AddressParser : Parser
+	{
+		public AddressParser(string general) : base(general)
+		{
+		}
+		public string ReadDomainLiteral()
+		{
+			return ReadQuoted(']');
+		}
+
+		private Mailbox[] ReadGroupList()
+		{
+			System.Collections.ArrayList results = new System.Collections.ArrayList();
+			try
+			{
+				do 
+				{ 
+					results.Add(ReadMailbox()); 
+				} while (ReadUntilAny(false, ',', ';') == ',');
+			}
+			catch {}
+
+			return (Mailbox[])results.ToArray(typeof(Mailbox));
+		}
+
+		public Address ParseAddress()
+		{
+			string phrase = ReadPhrase();
+			switch (OutputStream())
+			{
+				case ':':
+					ReadChar();
+					Mailbox[] list = ReadGroupList();
+					return new Group(phrase, list);
+				case '<':
+				case '@':
+					return StepTwo(phrase);
+				case ',':
+					ReadChar();
+					return ParseAddress();
+				default:
+					throw new System.Exception();
+			}
+		}
+
+		private Mailbox StepTwo(string phrase)
+		{
+			switch (ReadChar())
+			{
+				case '<':
+					if (OutputStream() == '@') //expect a route
+					{
+						ReadRoute();
+					}
+					string localDomain = ReadAddressSpec();
+					ExpectChar('>', true);
+					return new Mailbox(phrase, localDomain);
+				case '@':
+					return new Mailbox(phrase + '@' + ReadDomainOrLiteral());
+				default:
+					throw new System.Exception();
+			}
+		}
+
+		private Mailbox ReadMailbox()
+		{
+			return StepTwo(ReadPhrase());
+		}
+
+		private string ReadAddressSpec()
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			sb.Append(ReadLocalPart());
+			ExpectChar('@', true);
+			sb.Append('@' + ReadDomainOrLiteral());
+			return sb.ToString();
+		}
+
+		private void ReadRoute()
+		{
+			do 
+			{ 
+				ReadChar();
+				ReadDomainOrLiteral();
+			} while (ReadUntilAny(false, ',', ':') == ',');
+		}
+
+		private string ReadDomainOrLiteral()
+		{
+			SkipWhitespace();
+			if (OutputStream() == '[')
+			{
+				return ReadDomainLiteral();
+			}
+			return ReadDotAtom();
+		}
+
+		private string ReadLocalPart()
+		{
+			SkipWhitespace();
+			if (OutputStream() == '\"')
+			{
+				return ReadQuotedString();
+			}
+			return ReadDotAtom();
+		}
+
+		public System.Collections.Specialized.ListDictionary ReadParameters()
+		{
+			ParameterDictionary ret = new ParameterDictionary();
+			ParameterParser builder = null;
+			try
+			{
+				while (ExpectChar(';', false))
+				{
+					HeaderPair paramProp = ReadParameter();
+					if (paramProp.Key.IndexOf('*') == -1)
+					{
+						ret.Add(paramProp.Key, paramProp.Data);
+					}
+					else
+					{
+						if (builder == null)
+						{
+							builder = new ParameterParser();
+						}
+						builder.ApplyHeaderValue(paramProp);
+					}
+				}
+			}
+			catch {}
+
+			if (builder != null)
+			{
+				ret.ConcatStarredParameters((builder.ToListDictionary()));
+			}
+
+			return ret;
+		}
+
+		public HeaderPair ReadParameter()
+		{
+			SkipWhitespace();
+			HeaderPair paramProp = new HeaderPair();
+			try
+			{
+				paramProp.Key = ReadAtom();
+				ExpectChar('=', true);
+				paramProp.Data = ReadAttributeValue();
+			}
+			catch 
+			{
+				return new HeaderPair();
+			}
+
+			return paramProp;
+		}
+
+
+		private string ReadAttributeValue()
+		{
+			if (OutputStream() == '\"')
+			{
+				return ReadQuotedString();
+			}
+			return ReadAtom();
+		}
+
+		public System.DateTime ReadDate()
+		{
+			System.DateTime d = System.DateTime.Parse(ReadToken() + " " + ReadToken() + " " + ReadToken());
+			d = d + (System.TimeSpan.Parse(ReadToken()) - new TimeZoneOffset(ReadToken()).offset);
+			return d;
+		}
+
+		struct TimeZoneOffset
+		{
+			public System.TimeSpan offset;
+		}
+	}
+}

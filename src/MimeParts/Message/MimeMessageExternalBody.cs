@@ -1,0 +1,27 @@
+using System;
+using ixletor.MessageView.Headers;
+using ixletor.MessageView.Headers.Params;
+using ixletor.MessageView;
+
+namespace ixletor.MessageView.MimeParts.Message {
+	/// <summary>
+	/// The <see cref="MimeMessageExternalBody"/> class describes an external-body reference.
+	/// </summary>
+	[Serializable]
+	public sealed class MimeMessageExternalBody : MimeMessage {
+		MimeHeaderSet externalBodyPart;
+
+		internal MimeMessageExternalBody(MimeMessageRFC822 aRoot, MimePart aParent,
+			MimeTokenReader aReader, MimeHeaderSet aHeaders) : base(aRoot, aParent, aReader, aHeaders)
+		{
+			// Skips empty tokens between the outer headers and the inner header block of the
+			// external body.
+			while(aReader.PeekToken().Key == string.Empty)
+				aReader.ReadToken();
+
+			// The inner headers must be read before ReadBody, which consumes the rest of the part.
+			externalBodyPart = aReader.ReadHeaders();
+			ReadBody(aReader);
+		}
+	}
+}

@@ -342,7 +342,7 @@ namespace ixletor.MessageView {
         /// </summary>
         public void EnsureParsed() {
             if (!this.parsed) {
-                this.Parse(MimeToken.ej);
+                this.Parse(MimeToken.Sentinel);
             }
         }
 

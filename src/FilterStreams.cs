@@ -96,5 +96,15 @@ namespace ixletor.MessageView
 		}
 		#endregion
 	}
+
+	/// <summary>
+	/// The default background image, a blank placeholder shipped as the resource Blank.png.
+	/// </summary>
+	internal class ProtocolRegistration : ImageStream
+	{
+		public ProtocolRegistration() : base(System.Drawing.Image.FromStream(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources.Blank.png")))
+		{
+		}
+	}
 	#endregion
 }

@@ -238,11 +238,20 @@ namespace ixletor.MessageView
         [DispId(259)]
         void Open([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object url);
 
+        [DispId(253)]
+        void Quit();
+
         [DispId(254)]
         void SetModified([MarshalAs(UnmanagedType.VariantBool)] bool value);
 
+        [DispId(255)]
+        void SetRootVisible([MarshalAs(UnmanagedType.VariantBool)] bool value);
+
         [DispId(256)]
         void SetReadOnly([MarshalAs(UnmanagedType.VariantBool)] bool value);
+
+        [DispId(257)]
+        void SetDirection([MarshalAs(UnmanagedType.VariantBool)] bool value);
 
         [DispId(260)]
         void SetHidden([MarshalAs(UnmanagedType.VariantBool)] bool value);

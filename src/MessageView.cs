@@ -67,9 +67,9 @@ namespace ixletor.MessageView
 		/// Shared by every instance of the control, so anything registered here is seen across all
 		/// of them.
 		/// </summary>
-		internal static readonly CidResolver MessageTracker=new CidResolver();
-		internal static readonly ReferenceManager ErrorLogger=new ReferenceManager();
-		internal static readonly LoadController loadController=new LoadController();
+		internal static readonly MessageCache MessageTracker=new MessageCache();
+		internal static readonly ExceptionCache ErrorLogger=new ExceptionCache();
+		internal static readonly DisposableCache loadController=new DisposableCache();
 
 		#region  Public Events
 
@@ -128,8 +128,8 @@ namespace ixletor.MessageView
 				}
 				
 				// Register "cid" protocol
-				InternetApi.CoInternetGetSession(0,out this.internetSession,0);
-				this.internetSession.Load((IInstanceFactory)SharedResources.fb,ref SharedResources.fa,"cid",0,null,0);
+				ProtocolFactory.CoInternetGetSession(0,out this.internetSession,0);
+				this.internetSession.Load((IInstanceFactory)MessageProtocolHandler.Factory,ref MessageProtocolHandler.ClassId,"cid",0,null,0);
 				
 				// Init object
 				this.ClearView();
@@ -171,7 +171,7 @@ namespace ixletor.MessageView
 			this.browser.Size=new System.Drawing.Size(392,272);
 			this.browser.TabIndex=0;
 			// A new-window request clears the view.
-			this.browser.AddNewWindowRequested(new EventHandler(this.OnNewWindowRequested));
+			this.browser.NewWindowRequested+=new EventHandler(this.OnNewWindowRequested);
 			this.contextMenu1.MenuItems.AddRange(new MenuItem[] {this.copyToolStripMenuItem,this.printToolStripMenuItem,this.selectAllToolStripMenuItem});
 			this.copyToolStripMenuItem.Index=0;
 			this.copyToolStripMenuItem.Shortcut=Shortcut.CtrlC;
@@ -320,9 +320,9 @@ namespace ixletor.MessageView
 				{
 					// Gives the previous message back to the tracker before the new one is added,
 					// so each tracker entry belongs to exactly one current message per view.
-					MessageTracker.b(this.currentMessage);
+					MessageTracker.Remove(this.currentMessage);
 				}
-				MessageTracker.a(message);
+				MessageTracker.Add(message);
 				this.currentMessage=message;
 				// Raised before the display part is picked and navigated, so handlers see the new
 				// CurrentMessage even when displaying it fails.
@@ -381,7 +381,7 @@ namespace ixletor.MessageView
 			MessageViewException csWrap=new MessageViewException(ex);
 			try
 			{
-				ErrorLogger.a(csWrap);
+				ErrorLogger.Add(csWrap);
 				this.browser.Navigate("cid:show-exception:"+csWrap.ReferenceString,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock);
 			}
 			catch {}
@@ -502,7 +502,7 @@ namespace ixletor.MessageView
 				// image, so each view holds at most one at a time.
 				if (this.style.GetBackgroundSource()!=null)
 				{
-					loadController.b(this.style.GetBackgroundSource());
+					loadController.Remove(loadController[this.style.GetBackgroundSource()]);
 				}
 				
 				if (value==null)
@@ -511,7 +511,7 @@ namespace ixletor.MessageView
 				}
 				else
 				{
-					this.style.SetBackgroundSource(loadController.a(new c(value)));
+					this.style.SetBackgroundSource(loadController.Add(new ImageStream(value)));
 				}
 				
 				base.BackgroundImage=value;

@@ -90,11 +90,11 @@ namespace ixletor.MessageView
 			this.securityPlugin = securityPlugin;
 			try
 			{
-				bl blMimeDataDecoder = new bl(stream, this.encodedStore.Create(this));
+				LineSource blMimeDataDecoder = new LineSource(stream, this.encodedStore.Create(this));
 				MimeTokenReader tokenReader = new MimeTokenReader(blMimeDataDecoder);
 				this.ParseMessage(tokenReader);
 				// The decoder's flag is read only after the whole message has been parsed.
-				this.decodeFlag = blMimeDataDecoder.a();
+				this.decodeFlag = blMimeDataDecoder.CloseCopy();
 				this.body.Finish();
 			}
 			catch (ArgumentException)
@@ -299,7 +299,7 @@ namespace ixletor.MessageView
 		/// </summary>
 		private void ParseMessage(MimeTokenReader A_0)
 		{
-			MimeHeaderSet xVar = A_0.e();
+			MimeHeaderSet xVar = A_0.ReadBlock();
 			this.body = this.ParseSubPart(A_0, xVar);
 			this.from = (AddressCollection)xVar.GetHeaderValue("from");
 			this.to = (AddressCollection)xVar.GetHeaderValue("to");

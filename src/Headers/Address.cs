@@ -534,7 +534,7 @@ namespace ixletor.MessageView.Headers
 
 			if (builder != null)
 			{
-				ret.ConcatStarredParameters((builder.ToListDictionary()));
+				ret.AddParameters((builder.ToListDictionary()));
 			}
 
 			return ret;
@@ -578,6 +578,23 @@ namespace ixletor.MessageView.Headers
 		struct TimeZoneOffset
 		{
 			public System.TimeSpan offset;
+
+			/// <summary>
+			/// Takes a numeric zone such as "+0200" or "-0500"; a name is first turned into its
+			/// numeric form by MimeUtil.TimeZoneOffset, e.g. "EST" gives "-0500".
+			/// </summary>
+			public TimeZoneOffset(string zone)
+			{
+				if (!zone.StartsWith("+") && !zone.StartsWith("-"))
+				{
+					zone = MimeUtil.TimeZoneOffset(zone);
+				}
+				offset = new System.TimeSpan(int.Parse(zone.Substring(1, 2)), int.Parse(zone.Substring(3, 2)), 0);
+				if (zone.StartsWith("-"))
+				{
+					offset = offset.Negate();
+				}
+			}
 		}
 	}
 }

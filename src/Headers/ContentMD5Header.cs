@@ -17,6 +17,15 @@ namespace ixletor.MessageView.Headers
 		private Guid actualMD5;
 		private byte[] expectedMD5;
 
+		/// <summary>
+		/// The header holds the base64 form of the 16-byte digest.
+		/// </summary>
+		internal ContentMD5Header(string token)
+		{
+			base.value = token.Trim();
+			this.expectedMD5 = Convert.FromBase64String(base.value);
+		}
+
 		public Guid ToGuid()
 		{
 			return actualMD5;
@@ -36,11 +45,11 @@ namespace ixletor.MessageView.Headers
 				System.IO.Stream s = part.GetStream();
 				if (s != null)
 				{
-					new Guid(new MD5CryptoServiceProvider().ComputeHash(s));
+					actualMD5 = new Guid(new MD5CryptoServiceProvider().ComputeHash(s));
 					s.Close();
 				}
 				validRun = true;
-				valid = (actualMD5 == actualMD5);
+				valid = (actualMD5 == new Guid(expectedMD5));
 			}
 
 			return valid;

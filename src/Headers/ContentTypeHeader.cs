@@ -63,9 +63,9 @@ namespace ixletor.MessageView.Headers
                 _subType = "plain";
             }
 
-            // _data always holds the lowercased normalized form, e.g. "Text/HTML; charset=x" gives
+            // value always holds the lowercased normalized form, e.g. "Text/HTML; charset=x" gives
             // "text/html".
-            _data = _type + "/" + _subType;
+            value = _type + "/" + _subType;
         }
 
         /// <summary>

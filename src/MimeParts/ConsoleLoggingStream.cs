@@ -1,9 +1,14 @@
 using System;
+using System.IO;
 
 namespace ixletor.MessageView.MimeParts
 {
 	internal class ConsoleLoggingStream : DelegatingStream
 	{
+		public ConsoleLoggingStream(Stream inner) : base(inner)
+		{
+		}
+
 		public override void Write(byte[] buffer, int offset, int count)
 		{
 			Console.WriteLine(count);

@@ -29,7 +29,7 @@ namespace ixletor.MessageView.MimeParts
 					System.Security.Cryptography.ICryptoTransform decryptor = base.messageRoot.securityPlugin.CreateDecryptor(multipartEncrypted);
 					if (decryptor != null)
 					{
-						MimeTokenReader lineManager = new MimeTokenReader(new TextLineSource(new System.Security.Cryptography.CryptoStream(this.parentPart.GetStream(), decryptor, System.Security.Cryptography.CryptoStreamMode.Read), null));
+						MimeTokenReader lineManager = new MimeTokenReader(new LineSource(new System.Security.Cryptography.CryptoStream(this.parentPart.GetStream(), decryptor, System.Security.Cryptography.CryptoStreamMode.Read), null));
 						underlyingMimePart = base.ParseSubPart(lineManager);
 					}
 				}

@@ -74,21 +74,21 @@ namespace ixletor.MessageView.MimeParts
 				}
 			}
 
-			MimeToken lastLineRead, currentLineRead = MimeToken.Empty;
-			while (MimeToken.IsDifferent(lastLineRead = lineManager.Read(writer == null), MimeToken.Empty))
+			MimeToken lastLineRead, currentLineRead = MimeToken.Sentinel;
+			while ((lastLineRead = lineManager.ReadNext(writer == null)) != MimeToken.Sentinel)
 			{
-				if (lastLineRead.Data != string.Empty && bodyStart == -1)
+				if (lastLineRead.Text != string.Empty && bodyStart == -1)
 				{
-					bodyStart = lastLineRead.StartIndex;
+					bodyStart = lastLineRead.Position;
 				}
 				if (writer != null)
 				{
-					writer.WriteLine(lastLineRead.Data);
+					writer.WriteLine(lastLineRead.Text);
 				}
 				currentLineRead = lastLineRead;
 			}
 
-			this.bodyEnd = currentLineRead.StartIndex + currentLineRead.Length - 1;
+			this.bodyEnd = currentLineRead.Position + currentLineRead.Length - 1;
 
 			if (writer != null)
 			{
@@ -330,7 +330,7 @@ namespace ixletor.MessageView.MimeParts
 		}
 	    internal MimePart ParseSubPart(MimeTokenReader lineManager, MimePart parent)
 		{
-			return ParseSubPart(lineManager, lineManager.GetHeaders());
+			return ParseSubPart(lineManager, lineManager.ReadBlock());
 		}
 
 		internal MimePart ParseSubPart(MimeTokenReader lineManager, MimeHeaderSet headerExtractor)

@@ -68,45 +68,45 @@ namespace ixletor.MessageView.MimeParts
 				catch{}
 
 				MimeToken thisLine;
-				MimeToken lastLine = MimeToken.Empty;
-				while ((thisLine = lineManager.Read()).Data != null)
+				MimeToken lastLine = MimeToken.Sentinel;
+				while ((thisLine = lineManager.ReadLine()).Text != null)
 				{
-					if (thisLine.Data != string.Empty && bodyStart == -1)
+					if (thisLine.Text != string.Empty && bodyStart == -1)
 					{
-						bodyStart = thisLine.StartIndex;
+						bodyStart = thisLine.Position;
 					}
 
-					if (thisLine.Data.ToLower().StartsWith("begin "))
+					if (thisLine.Text.ToLower().StartsWith("begin "))
 					{
-						string[] spaceSeparate = thisLine.Data.Split();
+						string[] spaceSeparate = thisLine.Text.Split();
 						if (spaceSeparate.Length >= 3)
 						{
 							try
 							{
 								int.Parse(spaceSeparate[1]);
 
-								MimeHeaderSet hpps = MimeHeaderSet.BuildAttachmentHeaders(DecodingTransform.DetectEncoding(lineManager.Peek().Data), spaceSeparate[2]);
+								MimeHeaderSet hpps = MimeHeaderSet.BuildAttachmentHeaders(DecodingTransform.DetectEncoding(lineManager.PeekLine().Text), spaceSeparate[2]);
 								
 								if (attachments == null)
 								{
 									attachments = new ArrayList();
 								}
 
-								lineManager.PushTerminator("end");
-								lineManager.PushTerminator(" ");
-								lineManager.PushTerminator("'");
+								lineManager.BeginSection("end");
+								lineManager.BeginSection(" ");
+								lineManager.BeginSection("'");
 
 								attachments.Add(new MimeApplication(message, base.parentPart, lineManager, hpps));
 
-								lineManager.PopTerminator("'");
-								lineManager.PopTerminator(" ");
-								lineManager.PopTerminator("end");
+								lineManager.EndSection("'");
+								lineManager.EndSection(" ");
+								lineManager.EndSection("end");
 								MimeToken lr;
 								do
 								{
-									lr = lineManager.Read();
+									lr = lineManager.ReadLine();
 								}
-								while (lr.Data != null && !lr.Data.ToLower().StartsWith("end"));
+								while (lr.Text != null && !lr.Text.ToLower().StartsWith("end"));
 								break;
 							}
 							catch{}
@@ -115,15 +115,15 @@ namespace ixletor.MessageView.MimeParts
 						
 					if (sw != null)
 					{
-						sw.WriteLine(thisLine.Data);
+						sw.WriteLine(thisLine.Text);
 					}
 
 					lastLine = thisLine;
 				}
 
-				if (lastLine.Data != null)
+				if (lastLine.Text != null)
 				{
-					bodyEnd = lastLine.StartIndex + lastLine.Data.Length - 1;
+					bodyEnd = lastLine.Position + lastLine.Text.Length - 1;
 				}
 
 				if (sw != null)

@@ -26,23 +26,23 @@ namespace ixletor.MessageView.MimeParts
 			}
 
 			MimeToken thisLine;
-			MimeToken lastLine = MimeToken.Empty;
-			while (MimeToken.IsDifferent(thisLine = lineManager.Read(writer == null), MimeToken.Empty))
+			MimeToken lastLine = MimeToken.Sentinel;
+			while ((thisLine = lineManager.ReadNext(writer == null)) != MimeToken.Sentinel)
 			{
 				if (bodyStart == -1)
 				{
-					this.dataStart = thisLine.StartIndex;
-					bodyStart = thisLine.StartIndex;
+					this.dataStart = thisLine.Position;
+					bodyStart = thisLine.Position;
 				}
 				if (writer != null)
 				{
-					writer.WriteLine(thisLine.Data);
+					writer.WriteLine(thisLine.Text);
 				}
 
 				lastLine = thisLine;
 			}
 
-			bodyEnd = lastLine.StartIndex + lastLine.Length - 1;
+			bodyEnd = lastLine.Position + lastLine.Length - 1;
 
 			if (writer != null)
 			{
@@ -78,7 +78,7 @@ namespace ixletor.MessageView.MimeParts
 			{
 				if (underlyingMimePart == null)
 				{
-					MimeTokenReader lm = new MimeTokenReader(new TextLineSource(GetStream(), null));
+					MimeTokenReader lm = new MimeTokenReader(new LineSource(GetStream(), null));
 					underlyingMimePart = base.ParseSubPart(lm, this);
 					lm.Close();
 				}
@@ -95,13 +95,13 @@ namespace ixletor.MessageView.MimeParts
 				{
 					return messageRoot.DecodedBackingStore.Open(this);
 				}
-				else if (!messageRoot.originalStreamCache.IsInComplexMap(this))
+				else if (!messageRoot.originalStreamCache.Contains(this))
 				{
-					messageRoot.originalStreamCache.SetData(this, messageRoot.GetOriginalStream());
+					messageRoot.originalStreamCache.Add(this, messageRoot.GetOriginalStream());
 				}
 
 			
-				return GetDecodingRangeStream(messageRoot.originalStreamCache.GetData(this)); 
+				return GetDecodingRangeStream(messageRoot.originalStreamCache.OpenStream(this)); 
 			}
 			catch 
 			{

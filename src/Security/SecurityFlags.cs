@@ -14,7 +14,7 @@ namespace ixletor.MessageView.Security
 		/// </summary>
 		AllowRemote = 16,
 		AllowScripts = 32,
-		AllowImages = 64,
+		AllowSounds = 64,
 		AllowAttachments = 128,
 		BlockExternal = 256,
 		WarnOnLinks = 512,

@@ -16,11 +16,11 @@ namespace ixletor.MessageView.MimeParts.Message {
 		{
 			// Skips empty tokens between the outer headers and the inner header block of the
 			// external body.
-			while(aReader.PeekToken().Key == string.Empty)
-				aReader.ReadToken();
+			while(aReader.PeekLine().Text == string.Empty)
+				aReader.ReadLine();
 
 			// The inner headers must be read before ReadBody, which consumes the rest of the part.
-			externalBodyPart = aReader.ReadHeaders();
+			externalBodyPart = aReader.ReadBlock();
 			ReadBody(aReader);
 		}
 	}

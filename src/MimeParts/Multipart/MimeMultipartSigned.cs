@@ -28,28 +28,28 @@ namespace ixletor.MessageView.MimeParts.Multipart {
 			: base(aRoot, aParent, aReader, aHeaders, false) {
 
 			try {
-				MimeToken boundary, lastBoundary = MimeToken.Empty;
+				MimeToken boundary, lastBoundary = MimeToken.Sentinel;
 				ArrayList
 					mps = new ArrayList();
 				Headers.Params.MultipartParams mparams = (Headers.Params.MultipartParams)((ContentTypeHeader)aHeaders.GetHeaderValue("content-type")).Params;
 				// Reads tokens until one has a null Key, which is the reader's end of input.
-				while((boundary = aReader.ReadToken()).Key != null) {
+				while((boundary = aReader.ReadLine()).Text != null) {
 					// Only opening delimiters start a part. The first becomes the signed part, the
 					// second the control part, and any later parts are skipped.
-					if(mparams.IsDelimiter(boundary.Key) && !mparams.IsCloseDelimiter(boundary.Key)) {
-						aReader.SetOffsetForward(mparams.delimiter);
+					if(mparams.IsDelimiter(boundary.Text) && !mparams.IsCloseDelimiter(boundary.Text)) {
+						aReader.BeginSection(mparams.delimiter);
 						if(mimeSignedPart == null)
 							mps.Add(mimeSignedPart = new SignedMimePart(messageRoot, null, aReader));
 						else if(mimeControlPart == null)
 							mps.Add(mimeControlPart = ParseSubPart(aReader));
-						aReader.ResetOffsetForward(mparams.delimiter);
+						aReader.EndSection(mparams.delimiter);
 					}
 					lastBoundary = boundary;
 				}
-				if(lastBoundary.Key != null) {
+				if(lastBoundary.Text != null) {
 					// bodyEnd lands on the last character of the final token read. For example, a
 					// token at position 100 with a 10-character key gives 109.
-					bodyEnd = lastBoundary.Position + lastBoundary.Key.Length - 1;
+					bodyEnd = lastBoundary.Position + lastBoundary.Text.Length - 1;
 				}
 				parts = (MimePart[])mps.ToArray(typeof(MimePart));
 			}

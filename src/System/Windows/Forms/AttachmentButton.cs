@@ -33,12 +33,12 @@ namespace System.Windows.Forms
 				// The menu is rebuilt on each call so items from an earlier message do not remain.
 				_cMenu.MenuItems.Clear();
 
-				var _allMenu = new ixletor.MessageView.MenuItemAll();
+				var _allMenu = new ixletor.MessageView.SaveAttachmentsMenuItem();
 
 				foreach(ixletor.MessageView.MimeParts.MimePart _mimeSubPart in _message.Attachments)
 				{
-                    _cMenu.MenuItems.Add(new ixletor.MessageView.MenuItemAttachment(_mimeSubPart));
-                    _allMenu.Add(_mimeSubPart);
+                    _cMenu.MenuItems.Add(new ixletor.MessageView.AttachmentMenuItem(_mimeSubPart));
+                    _allMenu.AddPart(_mimeSubPart);
                 }
 
                 // Individual attachments come first, then a separator, then the entry that acts on

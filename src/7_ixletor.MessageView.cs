@@ -274,6 +274,12 @@ namespace ixletor.MessageView {
             }
         }
         
+        /// <summary>
+        /// The locale's default encoding, without the byte order mark that a UTF-8 default
+        /// would write at the start of every stored body.
+        /// </summary>
+        public static readonly Encoding DefaultEncoding = Encoding.Default.GetPreamble().Length == 0 ? Encoding.Default : new UTF8Encoding(false);
+
         public static object SyncLock = null;
         public readonly static PlainTextPartSelector DefaultSettings = new PlainTextPartSelector();        
         public static string Separator = " ";

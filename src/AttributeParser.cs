@@ -131,6 +131,10 @@ namespace ixletor.MessageView
 		private bool IsRecordUnderContext(string line)
 		{			
 			if (line.StartsWith(context)) return true;
+			foreach (string outer in contexts)
+			{
+				if (line.StartsWith(outer)) return true;
+			}
 			return false;
 		}
 
@@ -227,7 +231,8 @@ namespace ixletor.MessageView
 			if (passthrough!=null)
 			{
 				passthroughIsReadable = true;
-				this.passthrough = new StreamWriter(passthrough, Encoding.Default);
+				this.passthrough = new StreamWriter(passthrough, MimeUtil.DefaultEncoding);
+				this.passthrough.NewLine = "\r\n";
 				if (passthrough.CanSeek) position = passthrough.Position;
 			}
 			if (position == -1 && source.CanSeek) 

@@ -33,7 +33,8 @@ namespace ixletor.MessageView
 		private int written;		// tracks the number of bytes written
 
 		/// <summary>
-		/// Every group of four sets this to 3, so each group writes three bytes, padding included.
+		/// Each group of four sets this to the bytes it holds: 3, or 2 and 1 for '=' and '=='
+		/// padding.
 		/// </summary>
 		private int bytesLeftover;	// tracks padding
 
@@ -54,13 +55,31 @@ namespace ixletor.MessageView
 
 		#region Constructors
 		public Base64Decoder() {}
+
+		/// <summary>
+		/// charIndex gives each character its place in the base64 alphabet ('=' gives 0), and
+		/// indexValue gives each byte with its 8 bits in reverse order.
+		/// </summary>
+		static Base64Decoder()
+		{
+			string alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
+			charIndex = new byte[256];
+			for (int i = 0; i < alphabet.Length; i++)
+				charIndex[alphabet[i]] = (byte)i;
+
+			indexValue = new byte[256];
+			for (int i = 0; i < 256; i++)
+				for (int bit = 0; bit < 8; bit++)
+					if ((i & (1 << bit)) != 0)
+						indexValue[i] |= (byte)(0x80 >> bit);
+		}
 		#endregion
 
 		#region Encode / Decode Methods
 		public byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount)
 		{
 			// get the expected buffer - rounded up to closest number
-			byte[] buf = new byte[(int) Math.Ceiling((double)(inputCount/4))*3];
+			byte[] buf = new byte[(int) Math.Ceiling((inputCount + index) / 4.0)*3];
 
 			// escape early if we have no data
 			if(inputCount > 0)
@@ -106,7 +125,7 @@ namespace ixletor.MessageView
 							// nullify the data
 							this.block.Packed = 0;
 							// decode the bytes
-							bytesLeftover = 3;
+							bytesLeftover = (scratch[3] != '=') ? 3 : (scratch[2] != '=') ? 2 : 1;
 							this.block.Byte3 |= indexValue[charIndex[scratch[3]]];
 							this.block.Packed >>= 2;
 							this.block.Byte2 |= indexValue[charIndex[scratch[2]]];
@@ -127,9 +146,9 @@ namespace ixletor.MessageView
 							}
 							else if(bytesLeftover > 0)
 							{
-								outputBuffer[outputOffset++] = this.block.Byte0;
+								outputBuffer[outputOffset++] = indexValue[this.block.Byte0];
 								if(bytesLeftover == 2)
-									outputBuffer[outputOffset++] = this.block.Byte1;
+									outputBuffer[outputOffset++] = indexValue[this.block.Byte1];
 							}
 
 							// reset the buffer
@@ -158,7 +177,7 @@ namespace ixletor.MessageView
 							// nullify the data
 							this.block.Packed = 0;
 							// decode the bytes
-							bytesLeftover = 3;
+							bytesLeftover = (scratch[3] != '=') ? 3 : (scratch[2] != '=') ? 2 : 1;
 							this.block.Byte3 |= charIndex[scratch[3]];
 							this.block.Packed >>= 2;
 							this.block.Byte2 |= charIndex[scratch[2]];

@@ -58,9 +58,10 @@ namespace ixletor.MessageView
 			else
 			{
 				// The length byte limits the output, and so does the number of whole groups of
-				// four; each group of four values packs into three bytes.
+				// four; each group of four values packs into three bytes, and the last group may
+				// hold fewer, so writes past the end are dropped.
 				data = new byte[Math.Min(SourceBytes[0], (SourceBytes.Length-1)/4*3)];
-				for(int i=0; i<data.Length/3; i++)
+				for(int i=0; i<(data.Length+2)/3; i++)
 				{
 					try
 					{

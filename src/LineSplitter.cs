@@ -95,8 +95,13 @@ namespace ixletor.MessageView
 					return new DecodedChunk(_data);
 				}
 				else
-					// write any remaining data to our pool
-					dataPool.Write(this.buf, _start, lastChar-_start+1);
+				{
+					// write any remaining data to our pool, decoded as the rest of its line will be
+					byte[] _tail = new byte[lastChar-_start+1];
+					System.Buffer.BlockCopy(this.buf, _start, _tail, 0, _tail.Length);
+					decoder.Decode(_tail);
+					dataPool.Write(_tail, 0, _tail.Length);
+				}
 			}
 
 			// return a null - we're waiting for some more data

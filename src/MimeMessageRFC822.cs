@@ -301,6 +301,9 @@ namespace ixletor.MessageView
 		{
 			MimeHeaderSet xVar = A_0.ReadBlock();
 			this.body = this.ParseSubPart(A_0, xVar);
+			// The message's own text runs from its first header line to the end of its body.
+			this.bodyStart = xVar.SourceOffset;
+			this.bodyEnd = this.body.bodyEnd;
 			this.from = (AddressCollection)xVar.GetHeaderValue("from");
 			this.to = (AddressCollection)xVar.GetHeaderValue("to");
 			this.subject = (string)xVar.GetHeaderValue("subject");

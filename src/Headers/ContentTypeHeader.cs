@@ -29,8 +29,8 @@ namespace ixletor.MessageView.Headers
 
                 System.Collections.Specialized.ListDictionary _paramCol = _header.ReadParameters();
 
-                // Only multipart types get a subtype-specific parameter class; every other type
-                // shares ContentTypeParams.
+                // Multipart types and message/partial and message/external-body get a
+                // subtype-specific parameter class; every other type shares ContentTypeParams.
                 if(_type == "multipart")
                 {
                     switch(_subType)
@@ -52,6 +52,10 @@ namespace ixletor.MessageView.Headers
                         break;
                     }
                 }
+                else if(_type == "message" && _subType == "partial")
+                    base.parameters = new Params.MessagePartialParams(_paramCol);
+                else if(_type == "message" && _subType == "external-body")
+                    base.parameters = new Params.MessageExternalBodyParams(_paramCol);
                 else
                     base.parameters = new Params.ContentTypeParams(_paramCol);
             }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using ixletor.MessageView.Headers;
 using ixletor.MessageView.Headers.Params;
 using ixletor.MessageView;
@@ -22,6 +23,14 @@ namespace ixletor.MessageView.MimeParts.Message {
 			// The inner headers must be read before ReadBody, which consumes the rest of the part.
 			externalBodyPart = aReader.ReadBlock();
 			ReadBody(aReader);
+		}
+
+		/// <summary>
+		/// The content is external: it comes from the security plugin, or is null where the
+		/// plugin cannot fetch it.
+		/// </summary>
+		public override Stream GetStream() {
+			return messageRoot.securityPlugin.GetExternalBodyStream(this);
 		}
 	}
 }

@@ -14,9 +14,10 @@ namespace ixletor.MessageView.MimeParts.Multipart {
 
 		internal override MimePart GetDisplayPart(IDisplayPartSelector selector) {
 			// When the start parameter is present, the part with that Content-ID is displayed
-			// instead of the first child.
+			// instead of the first child. The parameter is written <id>, the Content-IDs without
+			// the brackets.
 			if(((Headers.Params.MultipartRelatedParams)ContentType.Params).Start != null) {
-				return this.GetMimePartForContentID(((Headers.Params.MultipartRelatedParams)ContentType.Params).Start).GetDisplayPart(selector);
+				return this.GetMimePartForContentID(HeaderParser.TrimAngleBrackets(((Headers.Params.MultipartRelatedParams)ContentType.Params).Start)).GetDisplayPart(selector);
 			}
 			// With no start parameter, this falls back to the first child, or to null when there
 			// are no children.

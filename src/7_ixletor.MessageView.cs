@@ -301,7 +301,7 @@ namespace ixletor.MessageView {
         public const int ShortLimit = 15;
         public const int MaxSymbol = 0x1f;
         public const int BaudRate = 0x960;
-        public static Guid InterfaceId;
+        public static Guid InterfaceId = new Guid("de4ba900-59ca-11cf-9592-444553540000");
 
         private ErrorCodes() {
         }

@@ -128,6 +128,8 @@ namespace ixletor.MessageView
 			this.cssDirty=true;
 		}
 		
+		private static readonly System.String[] RepeatCss={"repeat","no-repeat","repeat-x","repeat-y"};
+
 		private System.String BuildBodyCss()
 		{
 			StringBuilder csstemp = new StringBuilder("body{word-wrap:break-word;");
@@ -137,9 +139,9 @@ namespace ixletor.MessageView
 			{
 				csstemp.Append("color:#"+this.textColor.R.ToString("X2")+this.textColor.G.ToString("X2")+this.textColor.B.ToString("X2")+";");
 			}
-			// The background rule is fixed text, so the background source, repeat mode and back
-			// colour only mark the CSS dirty and do not change its content.
-			csstemp.Append("background:#333333 repeat url(\"cid:load-mviewimag:320C067B957A428C95671F646CCF87D9\");");
+			// The back colour, repeat mode and background source make the rule; without a source
+			// the default image's key is used, e.g. "background:#FFFFFF no-repeat url(...K...)".
+			csstemp.Append("background:#"+this.backColor.R.ToString("X2")+this.backColor.G.ToString("X2")+this.backColor.B.ToString("X2")+" "+RepeatCss[(int)this.repeatMode]+" url(\"cid:load-mviewimag:"+(this.backgroundSource==null ? "320C067B957A428C95671F646CCF87D9" : this.backgroundSource)+"\");");
 			csstemp.Append("}");
 			return csstemp.ToString();
 		}

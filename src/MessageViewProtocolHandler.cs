@@ -41,7 +41,7 @@ namespace ixletor.MessageView
 			 * Commands are 14 characters long, follow the four character scheme
 			 * prefix and are terminated by a colon followed by the key.
 			 */
-			if (szUrl[18] == ':')
+			if (szUrl.Length > 18 && szUrl[18] == ':')
 			{
 				commandGen = szUrl.Substring(4, 14);
 				handled = true;

@@ -1,0 +1,368 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using ixletor.MessageView.Headers;
+using ixletor.MessageView.Headers.Params;
+using ixletor.MessageView.MimeParts;
+using ixletor.MessageView.MimeParts.Message;
+using ixletor.MessageView.MimeParts.Multipart;
+using ixletor.MessageView.Security;
+using ixletor.MessageView.Storage;
+using Xunit;
+
+namespace ixletor.MessageView.Tests
+{
+    public class ParsingTests
+    {
+        internal static MimeMessageRFC822 Load(string name, IBackingStore store = null)
+        {
+            using (Stream stream = File.OpenRead(Path.Combine("Data", name)))
+            {
+                return new MimeMessageRFC822(stream, store ?? new MemoryBackingStore());
+            }
+        }
+
+        internal static byte[] Bytes(MimePart part)
+        {
+            using (Stream stream = part.GetStream())
+            {
+                MemoryStream copy = new MemoryStream();
+                stream.CopyTo(copy);
+                return copy.ToArray();
+            }
+        }
+
+        internal static string Text(MimePart part)
+        {
+            return Encoding.ASCII.GetString(Bytes(part));
+        }
+
+        [Fact]
+        public void TwoPartMessageGivesHeadersPartsAndDecodedText()
+        {
+            MimeMessageRFC822 message = Load("two-part.eml");
+
+            Assert.Equal("Alice Example", message.From.ToString());
+            Assert.Equal("alice@example.org", ((Mailbox)message.From[0]).Address);
+            Assert.Equal("bob@example.org", message.To.ToString());
+            Assert.Equal("Two parts", message.Subject);
+            Assert.Equal(new DateTime(2005, 3, 1, 8, 0, 0), message.Date);
+            MimeMultipartMixed body = Assert.IsType<MimeMultipartMixed>(message.Body);
+            Assert.Equal(2, body.Count);
+            Assert.Equal("Hello Bob,\r\nthis is the text.\r\n", Text(body[0]));
+            Assert.Equal("Hello World!", Text(body[1]));
+            Assert.Same(body[1], Assert.Single(message.Attachments));
+        }
+
+        [Fact]
+        public void AddressSubjectAndDateHeadersAreDecoded()
+        {
+            MimeMessageRFC822 message = Load("headers.eml");
+
+            Mailbox from = (Mailbox)message.From[0];
+            Assert.Equal("J\u00f6rg Meyer", from.Display);
+            Assert.Equal("joerg@example.org", from.Address);
+            Assert.Equal(2, message.To.Count);
+            Assert.Equal("Bob,carol@example.org", message.To.ToString());
+            Group group = Assert.IsType<Group>(message.Cc[0]);
+            Assert.Equal("undisclosed-recipients", group.Display);
+            Assert.Empty(group.Mailboxes);
+            Assert.Equal("Dave, Jr.", message.Bcc[0].Display);
+            Assert.Equal("replies@example.org", ((Mailbox)message.ReplyTo[0]).Address);
+            // B and Q words; the folded line is unfolded first.
+            Assert.Equal("Hello World and caf\u00e9", message.Subject);
+            // EST is five hours behind UTC.
+            Assert.Equal(new DateTime(2005, 3, 1, 14, 30, 0), message.Date);
+            // The repeated Received field keeps its first value.
+            Assert.StartsWith("from a.example.org", message.Body.Headers["received"]);
+        }
+
+        [Fact]
+        public void AbsentHeadersGiveEmptyValues()
+        {
+            MimeMessageRFC822 message = Load("minimal.eml");
+
+            Assert.Empty(message.From);
+            Assert.Empty(message.To);
+            Assert.Empty(message.Cc);
+            Assert.Empty(message.Bcc);
+            Assert.Empty(message.ReplyTo);
+            Assert.Equal(string.Empty, message.Subject);
+            Assert.Equal(DateTime.MinValue, message.Date);
+            Assert.Equal("No addresses here.\r\n", Text(message.Body));
+        }
+
+        [Fact]
+        public void BodyIsTheTypedTreeWithItsHeaders()
+        {
+            MimeMessageRFC822 message = Load("structure.eml");
+
+            MimeMultipartMixed mixed = Assert.IsType<MimeMultipartMixed>(message.Body);
+            Assert.Equal("outer", ((MultipartParams)mixed.ContentType.Params).Boundary);
+            // The preamble and epilogue are no parts.
+            Assert.Equal(7, mixed.Count);
+            MimeMultipartAlternative alternative = Assert.IsType<MimeMultipartAlternative>(mixed[0]);
+            Assert.Equal("us-ascii", ((ContentTypeParams)alternative[0].ContentType.Params).Charset);
+            Assert.Equal(TransferEncoding.QuotedPrintable, alternative[0].ContentTransferEncoding);
+            MimeMultipartRelated related = Assert.IsType<MimeMultipartRelated>(alternative[1]);
+            Assert.Equal("<root@x>", ((MultipartRelatedParams)related.ContentType.Params).Start);
+            MimeImage image = Assert.IsType<MimeImage>(related[0]);
+            Assert.Equal("img1", image.ContentID);
+            Assert.Equal("image/png", image.ContentType.Value);
+            Assert.Same(image, message["img1"]);
+            Assert.True(message.ContainsMimePart("root@x"));
+            Assert.False(message.ContainsMimePart("nothing"));
+
+            MimeApplication pdf = Assert.IsType<MimeApplication>(mixed[1]);
+            // RFC 2231 sections, percent-decoded and joined.
+            Assert.Equal("long file name.pdf", ((ContentTypeParams)pdf.ContentType.Params).Name);
+            Assert.Equal(ContentDispositionType.Inline, pdf.ContentDisposition.ContentDispositionType);
+            Assert.Equal(ContentDispositionType.Attachment, mixed[2].ContentDisposition.ContentDispositionType);
+            Assert.IsType<MimeMessageRFC822>(mixed[3]);
+            // A part that starts with a line that is no header has only a body.
+            Assert.Empty(mixed[4].Headers);
+            Assert.Equal("No headers in this part.\r\n", Text(mixed[4]));
+
+            int count = 0;
+            foreach (MimePart part in mixed)
+            {
+                Assert.Same(mixed[count++], part);
+            }
+            Assert.Equal(mixed.Count, count);
+        }
+
+        [Fact]
+        public void DigestAndParallelParts()
+        {
+            MimeMessageRFC822 message = Load("collections.eml");
+
+            MimeMultipart top = (MimeMultipart)message.Body;
+            MimeMultipartDigest digest = Assert.IsType<MimeMultipartDigest>(top[0]);
+            // A digest's parts are messages unless they say otherwise.
+            MimeMessageRFC822 first = Assert.IsType<MimeMessageRFC822>(digest[0]);
+            Assert.Equal("message/rfc822", first.ContentType.Value);
+            Assert.Equal("First item", first.Subject);
+            Assert.Equal("Second.\r\n", Text(((MimeMessageRFC822)digest[1]).Body));
+            MimeMultipartParallel parallel = Assert.IsType<MimeMultipartParallel>(top[1]);
+            Assert.Equal("Right.\r\n", Text(parallel[1]));
+            // The digest's messages and every part of the parallel are attachments.
+            Assert.Equal(4, message.Attachments.Count);
+        }
+
+        [Fact]
+        public void MissingCloseDelimiterEndsThePartAtTheOuterBoundary()
+        {
+            MimeMessageRFC822 message = Load("missing-close.eml");
+
+            MimeMultipart outer = (MimeMultipart)message.Body;
+            Assert.Equal(2, outer.Count);
+            Assert.Equal("Inner text.\r\n", Text(((MimeMultipart)outer[0])[0]));
+            Assert.Equal("Outer text.\r\n", Text(outer[1]));
+        }
+
+        [Fact]
+        public void PartsAreDecoded()
+        {
+            MimeMessageRFC822 message = Load("structure.eml");
+
+            MimeMultipart mixed = (MimeMultipart)message.Body;
+            MimeMultipart alternative = (MimeMultipart)mixed[0];
+            // Quoted-printable with a soft line break.
+            Assert.Equal("A soft break, an = sign.\r\n", Text(alternative[0]));
+            // Base64 with '=' and with '==' padding.
+            byte[] image = new byte[20];
+            for (int i = 0; i < image.Length; i++) image[i] = (byte)i;
+            Assert.Equal(image, Bytes(((MimeMultipart)alternative[1])[0]));
+            Assert.Equal("xxxxxxx", Text(mixed[2]));
+            // uuencoded and xxencoded blocks inside text parts become attachments.
+            Assert.Equal("See the file:\r\n", Text(mixed[5]));
+            Assert.Equal("Hello, uuencoded world!", Text(message.Attachments[3]));
+            Assert.Equal("hello.txt", message.Attachments[3].Filename);
+            Assert.Equal("Hello, xxencoded!!", Text(message.Attachments[4]));
+            Assert.Equal("notes.txt", message.Attachments[4].Filename);
+        }
+
+        [Fact]
+        public void UuencodedLinesSplitBetweenWritesAreDecoded()
+        {
+            MimeMessageRFC822 message = Load("big-uu.eml");
+
+            byte[] expected = new byte[2000];
+            for (int i = 0; i < expected.Length; i++) expected[i] = (byte)(i * 7);
+            Assert.Equal("big.bin", message.Attachments[0].Filename);
+            Assert.Equal(expected, Bytes(message.Attachments[0]));
+        }
+
+        [Theory]
+        [InlineData("memory")]
+        [InlineData("tempfile")]
+        [InlineData("hybrid")]
+        [InlineData("original")]
+        [InlineData("encoded copy")]
+        public void EachStoreGivesTheDecodedContent(string store)
+        {
+            MimeMessageRFC822 message;
+            using (Stream stream = new MemoryStream(File.ReadAllBytes("Data/structure.eml")))
+            {
+                switch (store)
+                {
+                    case "memory": message = new MimeMessageRFC822(stream, new MemoryBackingStore()); break;
+                    case "tempfile": message = new MimeMessageRFC822(stream, new TempFileBackingStore()); break;
+                    // 16 bytes: the PDF's base64 text moves to a temporary file.
+                    case "hybrid": message = new MimeMessageRFC822(stream, new HybridBackingStore(16)); break;
+                    case "original": message = new MimeMessageRFC822(stream, true); break;
+                    // No decoded store: the parts are decoded from the stored copy of the message.
+                    default: message = new MimeMessageRFC822(stream, new MemoryBackingStore(), (IBackingStore)null); break;
+                }
+                MimeMultipart mixed = (MimeMultipart)message.Body;
+                Assert.Equal("%PDF-1.4 test", Text(mixed[1]));
+                Assert.StartsWith("A soft break, an = sign.", Text(((MimeMultipart)mixed[0])[0]));
+            }
+        }
+
+        private class FailingStore : IBackingStore
+        {
+            public bool ReadOnly;
+
+            public Stream Create(MimePart mimePart)
+            {
+                if (ReadOnly) return new MemoryStream(new byte[0], false);
+                throw new IOException("disk full");
+            }
+
+            public Stream Open(MimePart mimePart)
+            {
+                throw new IOException("disk full");
+            }
+        }
+
+        [Fact]
+        public void CallersStoreThatFailsMeansNoStoredCopy()
+        {
+            foreach (bool readOnly in new[] { false, true })
+            {
+                MimeMessageRFC822 message = Load("two-part.eml", new FailingStore { ReadOnly = readOnly });
+
+                MimeMultipart body = (MimeMultipart)message.Body;
+                Assert.Equal(2, body.Count);
+                Assert.Null(body[1].GetStream());
+            }
+        }
+
+        [Fact]
+        public void AttachmentsAndTheirFileNames()
+        {
+            // The original stream stays open: the parts are read from it.
+            MimeMessageRFC822 message = new MimeMessageRFC822(new MemoryStream(File.ReadAllBytes("Data/structure.eml")), true);
+
+            AttachmentCollection attachments = message.Attachments;
+            Assert.Equal(5, attachments.Count);
+            // The name comes from the type's name parameter ...
+            Assert.Equal("long file name.pdf", attachments[0].Filename);
+            // ... else it is generated from the subtype.
+            Assert.Matches("^att[0-9]+\\.txt$", attachments[1].Filename);
+            // A nested message is one attachment, its stream the enclosed text.
+            MimeMessageRFC822 nested = Assert.IsType<MimeMessageRFC822>(attachments[2]);
+            Assert.Matches("^att[0-9]+\\.eml$", nested.Filename);
+            Assert.Equal("From: inner@example.org\r\nSubject: Inner\r\n\r\nInner body.", Text(nested));
+            Assert.Equal("Inner", nested.Subject);
+            // The disposition's filename comes first.
+            Assert.Equal("data.bin", Load("two-part.eml").Attachments[0].Filename);
+        }
+
+        [Fact]
+        public void MultipartStreamRunsFromPreambleToEpilogue()
+        {
+            MimeMessageRFC822 message = new MimeMessageRFC822(new MemoryStream(File.ReadAllBytes("Data/two-part.eml")), true);
+
+            string body = Text(message.Body);
+            Assert.StartsWith("This is the preamble.\r\n--b1\r\n", body);
+            Assert.EndsWith("--b1--\r\nThe epilogue.", body);
+        }
+
+        [Fact]
+        public void ContentMD5IsCheckedAgainstTheDecodedContent()
+        {
+            MimeMultipart mixed = (MimeMultipart)Load("structure.eml").Body;
+
+            Assert.True(mixed[1].ContentMD5.IsValid());
+            Assert.False(mixed[2].ContentMD5.IsValid());
+        }
+
+        private class TestPlugin : MimeSecurityPlugin
+        {
+            public override ICryptoTransform CreateDecryptor(MimeMultipartEncrypted multipartEncrypted)
+            {
+                return ((MultipartEncryptedParams)multipartEncrypted.ContentType.Params).Protocol == "application/test-encrypted" ? new FromBase64Transform() : null;
+            }
+
+            public override VerificationState Verify(MimeMultipartSigned multipartSigned)
+            {
+                return Encoding.ASCII.GetString(ParsingTests.Bytes(multipartSigned.ControlPart)).StartsWith("SIGNATURE") ? VerificationState.Verified : VerificationState.Invalid;
+            }
+
+            public override Stream GetExternalBodyStream(MimeMessageExternalBody messageExternalBody)
+            {
+                return new MemoryStream(Encoding.ASCII.GetBytes(((MessageExternalBodyParams)messageExternalBody.ContentType.Params).AccessType));
+            }
+        }
+
+        [Fact]
+        public void SecurityPartsGoThroughThePlugin()
+        {
+            MimeMessageRFC822 message;
+            using (Stream stream = File.OpenRead("Data/security.eml"))
+            {
+                message = new MimeMessageRFC822(stream, new MemoryBackingStore(), new TestPlugin());
+            }
+
+            MimeMultipart top = (MimeMultipart)message.Body;
+            MimeMultipartSigned signed = Assert.IsType<MimeMultipartSigned>(top[0]);
+            Assert.Equal(VerificationState.Verified, signed.VerificationState);
+            Assert.Equal("Signed text.\r\n", Text(signed.SignedPart.EnclosedMimePart));
+            Assert.Equal("application/test-signature", signed.ControlPart.ContentType.Value);
+            MimeMultipartEncrypted encrypted = Assert.IsType<MimeMultipartEncrypted>(top[1]);
+            Assert.Equal("Version: 1\r\n", Text(encrypted.ControlPart));
+            Assert.Equal("Secret text.\r\n", Text(encrypted.EncryptedPart.EnclosedMimePart));
+            MimeMessageExternalBody external = Assert.IsType<MimeMessageExternalBody>(top[2]);
+            Assert.Equal(42, ((MessageExternalBodyParams)external.ContentType.Params).Size);
+            Assert.Equal("URL", Text(external));
+            MimeMessagePartial partial = Assert.IsType<MimeMessagePartial>(top[3]);
+            MessagePartialParams pieces = (MessagePartialParams)partial.ContentType.Params;
+            Assert.Equal("part-7@example.org", pieces.ID);
+            Assert.Equal(2, pieces.Number);
+            Assert.Equal(3, pieces.Total);
+        }
+
+        [Fact]
+        public void StandardPluginVerifiesAndDecryptsNothing()
+        {
+            MimeMultipart top = (MimeMultipart)Load("security.eml").Body;
+
+            Assert.Equal(VerificationState.NotVerified, ((MimeMultipartSigned)top[0]).VerificationState);
+            Assert.Equal("Signed text.\r\n", Text(((MimeMultipartSigned)top[0]).SignedPart.EnclosedMimePart));
+            Assert.Null(((MimeMultipartEncrypted)top[1]).EncryptedPart.EnclosedMimePart);
+            Assert.Null(top[2].GetStream());
+        }
+
+        private class FailingStream : MemoryStream
+        {
+            public FailingStream(byte[] data) : base(data) {}
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (Position > 100) throw new IOException("connection lost");
+                return base.Read(buffer, offset, Math.Min(count, 50));
+            }
+        }
+
+        [Fact]
+        public void StreamErrors()
+        {
+            Assert.Throws<ArgumentNullException>(() => new MimeMessageRFC822(null, new MemoryBackingStore()));
+            MessageViewException error = Assert.Throws<MessageViewException>(() => new MimeMessageRFC822(new FailingStream(File.ReadAllBytes("Data/structure.eml")), new MemoryBackingStore()));
+            Assert.IsType<IOException>(error.InnerException);
+        }
+    }
+}

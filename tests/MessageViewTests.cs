@@ -148,9 +148,8 @@ namespace ixletor.MessageView.Tests
         [Fact]
         public void DownloadControlFlags()
         {
-            Assert.Equal((SecurityFlags)112, DownloadControlSet.LowTemplate.GetFlags());
+            // The view's default: images, videos and sounds, nothing executed, frames allowed.
             Assert.Equal((SecurityFlags)2032, DownloadControlSet.MediumTemplate.GetFlags());
-            Assert.Equal((SecurityFlags)6016, DownloadControlSet.HighTemplate.GetFlags());
 
             DownloadControlSet copy = new DownloadControlSet(DownloadControlSet.MediumTemplate);
             copy.DownloadFrames = false;

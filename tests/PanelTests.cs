@@ -23,7 +23,9 @@ namespace ixletor.MessageView.Tests
         public void ShowFillsTheLabelsAndTheAttachmentMenu()
         {
             MessageViewPanel panel = new MessageViewPanel();
+            panel.Show(ParsingTests.Load("two-part.eml"));
 
+            // The second message's items replace the first one's.
             panel.Show(ParsingTests.Load("attachments.eml"));
 
             Assert.Equal("Alice Example", Find(panel, "fromData").Text);
@@ -38,7 +40,7 @@ namespace ixletor.MessageView.Tests
             Assert.Equal("-", items[2].Text);
             Assert.Equal("Save attachments...", items[3].Text);
 
-            // A second message replaces the first one's headers and items.
+            // A message without attachments disables the button.
             panel.Show(ParsingTests.Load("headers.eml"));
 
             Assert.Equal("J\u00f6rg Meyer", Find(panel, "fromData").Text);

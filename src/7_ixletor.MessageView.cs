@@ -275,10 +275,10 @@ namespace ixletor.MessageView {
         }
         
         /// <summary>
-        /// The locale's default encoding, without the byte order mark that a UTF-8 default
-        /// would write at the start of every stored body.
+        /// The single-byte code page that mail is read and stored in, one character to a byte:
+        /// the system's default code page where that is one other than US-ASCII, else ISO-8859-1.
         /// </summary>
-        public static readonly Encoding DefaultEncoding = Encoding.Default.GetPreamble().Length == 0 ? Encoding.Default : new UTF8Encoding(false);
+        public static readonly Encoding DefaultEncoding = Encoding.Default.IsSingleByte && Encoding.Default.CodePage != 20127 ? Encoding.Default : Encoding.GetEncoding(28591);
 
         public static object SyncLock = null;
         public readonly static PlainTextPartSelector DefaultSettings = new PlainTextPartSelector();        

@@ -243,7 +243,7 @@ namespace ixletor.MessageView
 			{
 				position = 0;
 			}
-			this.source = new StreamReader(source, Encoding.Default);
+			this.source = new StreamReader(source, MimeUtil.DefaultEncoding);
 		}
 
 		public MimeToken NextSegment(bool onlyBoundaries)

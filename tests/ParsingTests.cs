@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using ixletor.MessageView.Headers;
@@ -218,6 +219,25 @@ namespace ixletor.MessageView.Tests
                 MimeMultipart mixed = (MimeMultipart)message.Body;
                 Assert.Equal("%PDF-1.4 test", Text(mixed[1]));
                 Assert.StartsWith("A soft break, an = sign.", Text(((MimeMultipart)mixed[0])[0]));
+            }
+        }
+
+        [Fact]
+        public void EightBitPartsKeepTheirBytes()
+        {
+            byte[] text = Encoding.UTF8.GetBytes("cr\u00e8me br\u00fbl\u00e9e");
+            byte[] latin = { 0x63, 0x61, 0x66, 0xE9 };
+            byte[] attachment = { 0, 1, 2, 3, 4, 5, 6, 7 };
+            byte[] crlf = { 13, 10 };
+            foreach (bool original in new[] { false, true })
+            {
+                Stream stream = new MemoryStream(File.ReadAllBytes("Data/8bit.eml"));
+                MimeMessageRFC822 message = original ? new MimeMessageRFC822(stream, true) : new MimeMessageRFC822(stream, new MemoryBackingStore());
+
+                MimeMultipart body = (MimeMultipart)message.Body;
+                Assert.Equal(original ? text : text.Concat(crlf).ToArray(), Bytes(body[0]));
+                Assert.Equal(original ? latin : latin.Concat(crlf).ToArray(), Bytes(body[1]));
+                Assert.Equal(attachment, Bytes(message.Attachments[0]));
             }
         }
 

@@ -7,6 +7,7 @@ using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
 using ixletor.MessageView.MimeParts;
+using ixletor.MessageView.MimeParts.Multipart;
 using ixletor.MessageView.Security;
 using Microsoft.Win32;
 using Xunit;
@@ -92,6 +93,13 @@ namespace ixletor.MessageView.Tests
             MimePart plain = message.GetDisplayPart(MimeUtil.DefaultSettings);
             Assert.Equal("A soft break, an = sign.\r\n", DownloadText("cid:" + plain.ContentID, out mimeType));
             Assert.Equal("text/plain", mimeType);
+
+            // A related part whose start is its multipart/alternative child.
+            message = ParsingTests.Load("related-start.eml");
+            MimeMultipart alternative = (MimeMultipart)((MimeMultipart)message.Body)[0];
+            Assert.True(message.ContainsMimePart("body@store"));
+            Assert.Same(alternative[1], message.GetDisplayPart(MimeUtil.CreateInstance()));
+            Assert.Same(alternative[0], message.GetDisplayPart(MimeUtil.DefaultSettings));
         }
 
         [Fact]

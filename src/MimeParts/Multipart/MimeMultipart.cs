@@ -26,10 +26,11 @@ namespace ixletor.MessageView.MimeParts.Multipart {
 		}
 
 		internal override MimePart GetMimePartForContentID(string contentID) {
-			MimePart retval = null;
+			// The multipart's own Content-ID first, then depth-first in child order; the first
+			// match wins. The result is null when neither it nor a descendant carries the ID.
+			MimePart retval = base.GetMimePartForContentID(contentID);
+			if(retval != null) return retval;
 			foreach(MimePart mp in parts) {
-				// Searches depth-first in child order, and the first match wins. The result is
-				// null when no descendant carries the Content-ID.
 				if((retval = mp.GetMimePartForContentID(contentID)) != null) return retval;
 			}
 			return retval;

@@ -23,9 +23,9 @@ namespace ixletor.MessageView {
             MemoryStream output = new MemoryStream(data.Length * 2);
             foreach (byte value in data) {
                 high = value >> 4;
-                low = value << 4;
+                low = value & 0x0F;
                 output.WriteByte((high > 9) ? ((byte) (0x37 + high)) : ((byte) (0x30 + high)));
-                output.WriteByte((low > 9) ? ((byte) (0x37 + high)) : ((byte) (0x30 + high)));
+                output.WriteByte((low > 9) ? ((byte) (0x37 + low)) : ((byte) (0x30 + low)));
             }
             return Encoding.ASCII.GetString(output.GetBuffer(), 0, data.Length * 2);
         }

@@ -7,6 +7,9 @@ namespace ixletor.MessageView
 	{
 		private System.IO.MemoryStream s;
 
+		// true while the output is a fixed buffer rather than a stream that grows
+		private bool fixedSize;
+
 		// this block we are processing
 		private DecodedChunk onehold;
 
@@ -28,8 +31,14 @@ namespace ixletor.MessageView
 		/// <remarks>further calls to out contiue output to this new stream</remarks>
 		public int SetOutput(System.IO.MemoryStream output)
 		{
+			return SetOutput(output, false);
+		}
+
+		private int SetOutput(System.IO.MemoryStream output, bool fixedSize)
+		{
 			// reset the vars
 			s = output;
+			this.fixedSize = fixedSize;
 
 			// continue to output the block
 			if(onehold != null)
@@ -46,7 +55,7 @@ namespace ixletor.MessageView
 		/// <returns>the number of characters written</returns>
 		public int ProcessFrom(byte[] buffer, int offset)
 		{
-			return SetOutput(new System.IO.MemoryStream(buffer, offset, buffer.Length-offset));
+			return SetOutput(new System.IO.MemoryStream(buffer, offset, buffer.Length-offset), true);
 		}
 
 		/// <summary>
@@ -77,7 +86,7 @@ namespace ixletor.MessageView
 		private int Write()
 		{
 			// write any data left
-			int written = onehold.WriteTo(s);
+			int written = onehold.WriteTo(s, fixedSize);
 
 			// Stops at the first chunk that is not fully written and keeps it as onehold for the
 			// next SetOutput.
@@ -91,7 +100,7 @@ namespace ixletor.MessageView
 				while(pending.Count > 0)
 				{
 					onehold = (DecodedChunk)pending.Dequeue();
-					written += onehold.WriteTo(s);
+					written += onehold.WriteTo(s, fixedSize);
 
 					// check we have stuff remaining
 					if(onehold.HasRemaining)

@@ -22,14 +22,18 @@ namespace ixletor.MessageView
 			this.SourceBytes = chars;
 		}
 
-		public int WriteTo(System.IO.Stream output)
+		/// <param name="output">the stream to write to</param>
+		/// <param name="fixedSize">true when the output cannot grow; it then takes only what it
+		/// has room for, and the rest waits for the next output</param>
+		public int WriteTo(System.IO.Stream output, bool fixedSize)
 		{
 			// check we have some data ready
 			if(data == null) PrepareData();
 
 			// output the data
-			int count = Math.Min((int)(output.Length-output.Position), data.Length);
-			output.Write(data, pos, data.Length-pos);
+			int count = data.Length-pos;
+			if(fixedSize) count = Math.Min((int)(output.Length-output.Position), count);
+			output.Write(data, pos, count);
 			this.pos += count;
 
 			return count;

@@ -62,9 +62,7 @@ namespace ixletor.MessageView
                     break;
 
                 case SeekOrigin.End:
-                    // SeekOrigin.End is handled as Length - offset - 1, unlike Stream's usual
-                    // Length + offset, e.g. Length 10 and offset 0 give 9.
-                    Position = Length - offset - 1L;
+                    Position = Length + offset;
                     break;
             }
 

@@ -32,7 +32,17 @@ namespace ixletor.MessageView
 
 		public virtual void Remove(object value)
 		{
-			if (value != null) items.Remove(value);
+			if (value != null)
+			{
+				foreach (CacheEntry entry in items)
+				{
+					if (entry.Value == value)
+					{
+						items.Remove(entry);
+						return;
+					}
+				}
+			}
 		}
 
 		public virtual void RemoveKey(string key)

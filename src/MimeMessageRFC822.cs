@@ -133,12 +133,10 @@ namespace ixletor.MessageView
 			Stream result;
 			try
 			{
-				if (this.originalStreamCache.Contains(this))
+				if (!this.originalStreamCache.Contains(this))
 				{
-					result = this.originalStreamCache.OpenStream(this);
-					return result;
+					this.originalStreamCache.Add(this, base.messageRoot.encodedStore.Open(this));
 				}
-				this.originalStreamCache.Add(this, base.messageRoot.encodedStore.Open(this));
 				if (base.messageRoot == this)
 				{
 					result = this.originalStreamCache.OpenStream(this);

@@ -211,6 +211,9 @@ namespace ixletor.MessageView
 
 			public EscapeState State = new EscapeState();
 
+			// an escape completed at the start of the input, kept apart from one held back at its end
+			private EscapeState completed;
+
 			/// <summary>
 			/// Constructs a new instance of this class
 			/// </summary>
@@ -249,6 +252,12 @@ namespace ixletor.MessageView
 						State.Phase += 1;
 						this.count--;
 					}
+
+					if(State.Phase == 2)
+					{
+						completed = State;
+						State = new EscapeState();
+					}
 				}
 
 				// hold back an escape that is cut off at the end of the data
@@ -275,16 +284,16 @@ namespace ixletor.MessageView
 				int written = 0;
 				
 				// output an escape completed from the previous block
-				if(State.Phase == 2)
+				if(completed != null)
 				{
 					// A CR and LF after the escape is a soft line break and gives no output.
-					if(State.HexHigh != 13 && State.HexLow != 10)
+					if(completed.HexHigh != 13 && completed.HexLow != 10)
 					{
 						// Digits above '9' are read as upper case 'A' to 'F'.
-						b[offset++] = (byte)(((State.HexHigh <= '9' ? State.HexHigh-'0' : State.HexHigh-'A'+10)<<4) + (State.HexLow <= '9' ? State.HexLow-'0' : State.HexLow-'A'+10));
+						b[offset++] = (byte)(((completed.HexHigh <= '9' ? completed.HexHigh-'0' : completed.HexHigh-'A'+10)<<4) + (completed.HexLow <= '9' ? completed.HexLow-'0' : completed.HexLow-'A'+10));
 						written ++;
 					}
-					State.Phase = -1;
+					completed = null;
 				}
 
 				byte high, low;

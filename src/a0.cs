@@ -181,9 +181,10 @@ namespace ixletor.MessageView
 		/// </summary>
 		override public void Close()
 		{
-			// Closing only drops this reference; the shared stream stays open while other
-			// CachedStreams use it.
-			cache.Release(inner);
+			// Closing only drops this reference, once however often it is closed; the shared
+			// stream stays open while other CachedStreams use it.
+			if(cache != null) cache.Release(inner);
+			cache = null;
 		}
 	}
 }

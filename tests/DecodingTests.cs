@@ -18,6 +18,25 @@ namespace ixletor.MessageView.Tests
         }
 
         [Fact]
+        public void QuotedPrintableEscapesSplitBetweenBlocksAreKept()
+        {
+            QuotedPrintableDecoder decoder = new QuotedPrintableDecoder();
+            byte[] output = new byte[8];
+
+            Assert.Equal(1, decoder.TransformBlock(Encoding.ASCII.GetBytes("a=4"), 0, 3, output, 0));
+            // This block finishes one escape and ends in the middle of the next.
+            Assert.Equal(2, decoder.TransformBlock(Encoding.ASCII.GetBytes("1b="), 0, 3, output, 1));
+            Assert.Equal("aAb", Encoding.ASCII.GetString(output, 0, 3));
+            Assert.Equal("B", Encoding.ASCII.GetString(decoder.TransformFinalBlock(Encoding.ASCII.GetBytes("42"), 0, 2)));
+        }
+
+        [Fact]
+        public void HexDigitsOfEachByte()
+        {
+            Assert.Equal("00A13F", MimeUtil.ToHex(new byte[] { 0x00, 0xA1, 0x3F }));
+        }
+
+        [Fact]
         public void DatesAreTurnedIntoUtc()
         {
             Assert.Equal(new DateTime(2005, 3, 1, 15, 0, 0), HeaderParser.ParseDate("Tue, 1 Mar 2005 09:30:00 -0530"));

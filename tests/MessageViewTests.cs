@@ -120,6 +120,12 @@ namespace ixletor.MessageView.Tests
             using (Image image = Image.FromStream(new MemoryStream(background)))
             {
                 Assert.Equal(1, image.Width);
+                // A view's own background is served until it is removed.
+                string key = MessageView.loadController.Add(new ImageStream(image));
+                Download("cid:load-mviewimag:" + key, out mimeType);
+                Assert.Equal("image/png", mimeType);
+                MessageView.loadController.Remove(MessageView.loadController[key]);
+                Assert.Null(MessageView.loadController[key]);
             }
 
             Assert.Contains("could not be sent", DownloadText("cid:load-mresource:text/html:SendError.html", out mimeType));

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using ixletor.MessageView.Headers;
@@ -54,6 +55,10 @@ namespace ixletor.MessageView.Tests
             Assert.Equal("Hello Bob,\r\nthis is the text.\r\n", Text(body[0]));
             Assert.Equal("Hello World!", Text(body[1]));
             Assert.Same(body[1], Assert.Single(message.Attachments));
+            using (Stream stream = body[1].GetStream())
+            {
+                Assert.Equal(stream.Length, stream.Seek(0, SeekOrigin.End));
+            }
         }
 
         [Fact]
@@ -193,6 +198,17 @@ namespace ixletor.MessageView.Tests
             for (int i = 0; i < expected.Length; i++) expected[i] = (byte)(i * 7);
             Assert.Equal("big.bin", message.Attachments[0].Filename);
             Assert.Equal(expected, Bytes(message.Attachments[0]));
+
+            // Read a byte at a time from the original stream, each decoded line is handed on
+            // three bytes a call, and what does not fit waits for the next call.
+            message = new MimeMessageRFC822(new MemoryStream(File.ReadAllBytes("Data/big-uu.eml")), true);
+            using (Stream stream = message.Attachments[0].GetStream())
+            {
+                MemoryStream copy = new MemoryStream();
+                int value;
+                while ((value = stream.ReadByte()) != -1) copy.WriteByte((byte)value);
+                Assert.Equal(expected, copy.ToArray());
+            }
         }
 
         [Theory]
@@ -220,6 +236,27 @@ namespace ixletor.MessageView.Tests
                 Assert.Equal("%PDF-1.4 test", Text(mixed[1]));
                 Assert.StartsWith("A soft break, an = sign.", Text(((MimeMultipart)mixed[0])[0]));
             }
+        }
+
+        [Fact]
+        public void TempFileStoreDeletesItsFilesWhenDisposed()
+        {
+            MimeMessageRFC822 message = Load("two-part.eml");
+            TempFileBackingStore store = new TempFileBackingStore();
+            // One stream read back and left open, one never closed after writing.
+            Stream reopened = store.Create(message.Body);
+            reopened.WriteByte(1);
+            reopened.Close();
+            Stream open = store.Open(message.Body);
+            Stream written = store.Create(((MimeMultipart)message.Body)[0]);
+            written.WriteByte(2);
+            FieldInfo inner = typeof(DelegatingStream).GetField("inner", BindingFlags.NonPublic | BindingFlags.Instance);
+            string[] names = { ((FileStream)inner.GetValue(open)).Name, ((FileStream)inner.GetValue(written)).Name };
+
+            store.Dispose();
+
+            Assert.False(File.Exists(names[0]));
+            Assert.False(File.Exists(names[1]));
         }
 
         [Fact]
@@ -286,6 +323,12 @@ namespace ixletor.MessageView.Tests
             MimeMessageRFC822 nested = Assert.IsType<MimeMessageRFC822>(attachments[2]);
             Assert.Matches("^att[0-9]+\\.eml$", nested.Filename);
             Assert.Equal("From: inner@example.org\r\nSubject: Inner\r\n\r\nInner body.", Text(nested));
+            // A second stream while the first is open is the enclosed text too.
+            using (Stream first = nested.GetOriginalStream())
+            using (Stream second = nested.GetOriginalStream())
+            {
+                Assert.Equal(new StreamReader(first).ReadToEnd(), new StreamReader(second).ReadToEnd());
+            }
             Assert.Equal("Inner", nested.Subject);
             // The disposition's filename comes first.
             Assert.Equal("data.bin", Load("two-part.eml").Attachments[0].Filename);
@@ -299,6 +342,15 @@ namespace ixletor.MessageView.Tests
             string body = Text(message.Body);
             Assert.StartsWith("This is the preamble.\r\n--b1\r\n", body);
             Assert.EndsWith("--b1--\r\nThe epilogue.", body);
+
+            // From the stored copy: a stream closed twice gives back one reference, and another
+            // one open still reads.
+            message = new MimeMessageRFC822(new MemoryStream(File.ReadAllBytes("Data/two-part.eml")), new MemoryBackingStore(), (IBackingStore)null);
+            Stream first = message.GetOriginalStream();
+            Stream second = message.GetOriginalStream();
+            first.Dispose();
+            first.Close();
+            Assert.Equal('F', second.ReadByte());
         }
 
         [Fact]

@@ -270,8 +270,8 @@ namespace ixletor.MessageView.Storage
 
         private void ReleaseStore()
         {
-            // The file is deleted only if it was closed at least once, since _fileName is set only
-            // in Close.
+            // A stream still open is closed first, which also gives the file name to delete.
+            Close();
             if(_isDisposed == false && _fileName != null)
             {
                 File.Delete(_fileName);

@@ -55,7 +55,8 @@ namespace ixletor.MessageView.Tests
             panel.Show(ParsingTests.Load("attachments.eml"));
             // The path as the menu item builds it; under Mono MONO_IOMAP=all reads the backslash.
             string path = Environment.GetFolderPath(Environment.SpecialFolder.InternetCache) + @"\" + "data.bin";
-            File.Delete(path);
+            // A longer file of the same name is replaced whole.
+            File.WriteAllText(path, "An older and longer file.");
 
             AttachmentMenu(panel)[1].PerformClick();
 

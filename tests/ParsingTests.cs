@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using ixletor.MessageView.Headers;
 using ixletor.MessageView.Headers.Params;
 using ixletor.MessageView.MimeParts;
@@ -76,6 +77,12 @@ namespace ixletor.MessageView.Tests
             Assert.Empty(group.Mailboxes);
             Assert.Equal("Dave, Jr.", message.Bcc[0].Display);
             Assert.Equal("replies@example.org", ((Mailbox)message.ReplyTo[0]).Address);
+            // A quoted pair stands for the character it quotes.
+            Assert.Equal("Dave q. Jr", HeaderParser.ParseAddresses("\"Dave \\q. Jr\" <d@example.org>")[0].Display);
+            // A route cut off after its comma ends the list.
+            Thread parse = new Thread(() => HeaderParser.ParseAddresses("<@relay.example.org,")) { IsBackground = true };
+            parse.Start();
+            Assert.True(parse.Join(5000));
             // B and Q words; the folded line is unfolded first.
             Assert.Equal("Hello World and caf\u00e9", message.Subject);
             // EST is five hours behind UTC.
@@ -116,6 +123,9 @@ namespace ixletor.MessageView.Tests
             MimeImage image = Assert.IsType<MimeImage>(related[0]);
             Assert.Equal("img1", image.ContentID);
             Assert.Equal("image/png", image.ContentType.Value);
+            string[] values = new string[3];
+            image.Headers.CopyTo(values, 0);
+            Assert.Equal(new[] { "image/png", "<img1>", "base64" }, values);
             Assert.Same(image, message["img1"]);
             Assert.True(message.ContainsMimePart("root@x"));
             Assert.False(message.ContainsMimePart("nothing"));
@@ -123,6 +133,7 @@ namespace ixletor.MessageView.Tests
             MimeApplication pdf = Assert.IsType<MimeApplication>(mixed[1]);
             // RFC 2231 sections, percent-decoded and joined.
             Assert.Equal("long file name.pdf", ((ContentTypeParams)pdf.ContentType.Params).Name);
+            Assert.Equal("it's here.pdf", ((ContentTypeParams)new ContentTypeHeader("application/pdf; name*=iso-8859-1''it%27s%20here.pdf").Params).Name);
             Assert.Equal(ContentDispositionType.Inline, pdf.ContentDisposition.ContentDispositionType);
             Assert.Equal(ContentDispositionType.Attachment, mixed[2].ContentDisposition.ContentDispositionType);
             Assert.IsType<MimeMessageRFC822>(mixed[3]);
@@ -182,11 +193,20 @@ namespace ixletor.MessageView.Tests
             Assert.Equal(image, Bytes(((MimeMultipart)alternative[1])[0]));
             Assert.Equal("xxxxxxx", Text(mixed[2]));
             // uuencoded and xxencoded blocks inside text parts become attachments.
-            Assert.Equal("See the file:\r\n", Text(mixed[5]));
+            // The blank line after the embedded file is text.
+            Assert.Equal("See the file:\r\n\r\n", Text(mixed[5]));
             Assert.Equal("Hello, uuencoded world!", Text(message.Attachments[3]));
             Assert.Equal("hello.txt", message.Attachments[3].Filename);
             Assert.Equal("Hello, xxencoded!!", Text(message.Attachments[4]));
             Assert.Equal("notes.txt", message.Attachments[4].Filename);
+
+            // The text goes on after an embedded file, and a second one is found.
+            message = Load("embedded.eml");
+            Assert.Equal("First file:\r\nSecond file:\r\nThe end.\r\n", Text(message.Body));
+            Assert.Equal(2, message.Attachments.Count);
+            Assert.Equal("The first file.", Text(message.Attachments[0]));
+            Assert.Equal("two.txt", message.Attachments[1].Filename);
+            Assert.Equal("The second file.", Text(message.Attachments[1]));
         }
 
         [Fact]
@@ -394,9 +414,12 @@ namespace ixletor.MessageView.Tests
             Assert.Equal(VerificationState.Verified, signed.VerificationState);
             Assert.Equal("Signed text.\r\n", Text(signed.SignedPart.EnclosedMimePart));
             Assert.Equal("application/test-signature", signed.ControlPart.ContentType.Value);
+            // The enclosed part hangs below the signed part, whose stream it is read from.
+            Assert.Same(signed.SignedPart, signed.SignedPart.EnclosedMimePart.parentPart);
             MimeMultipartEncrypted encrypted = Assert.IsType<MimeMultipartEncrypted>(top[1]);
             Assert.Equal("Version: 1\r\n", Text(encrypted.ControlPart));
             Assert.Equal("Secret text.\r\n", Text(encrypted.EncryptedPart.EnclosedMimePart));
+            Assert.Matches("^att[0-9]+\\.txt$", encrypted.EncryptedPart.Filename);
             MimeMessageExternalBody external = Assert.IsType<MimeMessageExternalBody>(top[2]);
             Assert.Equal(42, ((MessageExternalBodyParams)external.ContentType.Params).Size);
             Assert.Equal("URL", Text(external));
@@ -415,6 +438,9 @@ namespace ixletor.MessageView.Tests
             Assert.Equal(VerificationState.NotVerified, ((MimeMultipartSigned)top[0]).VerificationState);
             Assert.Equal("Signed text.\r\n", Text(((MimeMultipartSigned)top[0]).SignedPart.EnclosedMimePart));
             Assert.Null(((MimeMultipartEncrypted)top[1]).EncryptedPart.EnclosedMimePart);
+            // A signed body with no delimiter has no part to display.
+            MimeMessageRFC822 empty = new MimeMessageRFC822(new MemoryStream(Encoding.ASCII.GetBytes("Content-Type: multipart/signed; boundary=\"s\"\r\n\r\nNo parts.\r\n")), new MemoryBackingStore());
+            Assert.Null(empty.GetDisplayPart(MimeUtil.CreateInstance()));
             Assert.Null(top[2].GetStream());
         }
 

@@ -257,7 +257,8 @@ namespace ixletor.MessageView.Headers
 				}
 				charIndex++;
 			}
-			return Regex.Unescape(input.Substring(pos, (charIndex++) - pos));
+			// A backslash quotes the character after it; one at the very end stays as it is.
+			return Regex.Replace(input.Substring(pos, System.Math.Min(charIndex++, generalLength) - pos), @"\\(.)", "$1");
 		}
 
 		public bool ExpectChar(int expect, bool throwOnFail)
@@ -299,7 +300,8 @@ namespace ixletor.MessageView.Headers
 			}
 			else
 			{
-				return input[generalLength - 1];
+				// At the end of the input no expected character follows.
+				return '\0';
 			}
 		}
 

@@ -21,7 +21,7 @@ namespace ixletor.MessageView.Headers
 			}
 			catch
 			{
-				contentDispositionType = ContentDispositionType.Inline;
+				contentDispositionType = ContentDispositionType.Other;
 			}
 			base.parameters = new ContentDispositionParams(tokenizer.ReadParameters());
 		}

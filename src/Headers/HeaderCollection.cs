@@ -72,7 +72,7 @@ namespace ixletor.MessageView.Headers
 
         public void CopyTo(string[] array, int index)
         {
-            _headers.CopyTo(array, index);
+            _headers.Values.CopyTo(array, index);
         }
 
         public object SyncRoot

@@ -27,6 +27,7 @@ namespace ixletor.MessageView.Headers
 			{
 				int _order = -1;
 				bool _datatdecoded = false;
+				bool _encoded = false;
 
 				_split = e.Key.Split('*');
 
@@ -34,10 +35,7 @@ namespace ixletor.MessageView.Headers
 				{
 					e.Data.ToCharArray();
 					_datatdecoded = true;
- 
-					// The value is percent-decoded before the charset'language' prefix is split
-					// off below.
-					e.Data = QuotedPrintableDecoder.DecodeToString(e.Data, '%');
+					_encoded = true;
 				}
 
 				if((_split.Length >= 2) && (_split[1] != string.Empty))
@@ -60,7 +58,7 @@ namespace ixletor.MessageView.Headers
 					// sections already collected.
 					if(_order == -1) _order = temp.Count;
 
-					string[] _cset = e.Data.Split('\'');
+					string[] _cset = e.Data.Split(new char[] { '\'' }, 3);
 
 					if(_cset.Length > 0)
 					{
@@ -69,6 +67,10 @@ namespace ixletor.MessageView.Headers
 						if(_cset.Length > 1) e.Data = _cset[_cset.Length - 1];
 					}
 				}
+
+				// The value is percent-decoded once the charset'language' prefix is split off, so
+				// an encoded apostrophe stays in the value.
+				if(_encoded) e.Data = QuotedPrintableDecoder.DecodeToString(e.Data, '%');
 
 				if(_order != -1)
 				{

@@ -29,8 +29,10 @@ namespace ixletor.MessageView.MimeParts
 					System.Security.Cryptography.ICryptoTransform decryptor = base.messageRoot.securityPlugin.CreateDecryptor(multipartEncrypted);
 					if (decryptor != null)
 					{
-						MimeTokenReader lineManager = new MimeTokenReader(new LineSource(new System.Security.Cryptography.CryptoStream(this.parentPart.GetStream(), decryptor, System.Security.Cryptography.CryptoStreamMode.Read), null));
+						System.IO.Stream decrypted = new System.Security.Cryptography.CryptoStream(this.parentPart.GetStream(), decryptor, System.Security.Cryptography.CryptoStreamMode.Read);
+						MimeTokenReader lineManager = new MimeTokenReader(new LineSource(decrypted, null));
 						underlyingMimePart = base.ParseSubPart(lineManager);
+						decrypted.Close();
 					}
 				}
 				return underlyingMimePart;

@@ -126,9 +126,11 @@ namespace ixletor.MessageView.MimeParts
 
 		internal virtual void WriteToFile(string filename)
 		{
-			System.IO.Stream fileStream = File.OpenWrite(filename);
-			MimeUtil.CopyStream(GetStream(), fileStream);
-			fileStream.Close();
+			using (System.IO.Stream fileStream = File.Create(filename))
+			using (System.IO.Stream source = GetStream())
+			{
+				MimeUtil.CopyStream(source, fileStream);
+			}
 		}
 
 		/// <summary>
@@ -264,21 +266,23 @@ namespace ixletor.MessageView.MimeParts
 			{
 				if (this.filename == null)
 				{
-					ContentDispositionParams param = (ContentDispositionParams)ContentDisposition.Params;
+					// A part created without headers has neither header, and gets their defaults.
+					ContentDispositionParams param = (ContentDispositionParams)(ContentDisposition ?? ContentDispositionHeader.Default).Params;
+					ContentTypeHeader type = ContentType ?? ContentTypeHeader.ForPart(this);
 					if (param.Filename != null && param.Filename != string.Empty)
 					{
 						filename = MimeUtil.SanitizePath(param.Filename);
 					}
 					else
 					{
-						ContentTypeParams typeParam = (ContentTypeParams)ContentType.Params;
+						ContentTypeParams typeParam = (ContentTypeParams)type.Params;
 						if (typeParam.Name != null && typeParam.Name != string.Empty) 
 						{
 							filename = MimeUtil.SanitizePath(typeParam.Name);
 						}
 						else
 						{
-							filename = MimeUtil.AttachmentFileName(ContentType);
+							filename = MimeUtil.AttachmentFileName(type);
 						}
 					}
 				}
@@ -330,7 +334,7 @@ namespace ixletor.MessageView.MimeParts
 		}
 	    internal MimePart ParseSubPart(MimeTokenReader lineManager, MimePart parent)
 		{
-			return ParseSubPart(lineManager, lineManager.ReadBlock());
+			return CreateMimePart(lineManager, lineManager.ReadBlock(), parent);
 		}
 
 		internal MimePart ParseSubPart(MimeTokenReader lineManager, MimeHeaderSet headerExtractor)

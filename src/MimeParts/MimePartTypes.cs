@@ -96,18 +96,24 @@ namespace ixletor.MessageView.MimeParts
 								lineManager.BeginSection(" ");
 								lineManager.BeginSection("'");
 
-								attachments.Add(new MimeApplication(message, base.parentPart, lineManager, hpps));
-
-								lineManager.EndSection("'");
-								lineManager.EndSection(" ");
-								lineManager.EndSection("end");
+								try
+								{
+									attachments.Add(new MimeApplication(message, base.parentPart, lineManager, hpps));
+								}
+								finally
+								{
+									lineManager.EndSection("'");
+									lineManager.EndSection(" ");
+									lineManager.EndSection("end");
+								}
 								MimeToken lr;
 								do
 								{
 									lr = lineManager.ReadLine();
 								}
 								while (lr.Text != null && !lr.Text.ToLower().StartsWith("end"));
-								break;
+								// the text goes on after the embedded file, and may hold more of them
+								continue;
 							}
 							catch{}
 						}

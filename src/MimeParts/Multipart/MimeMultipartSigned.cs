@@ -61,7 +61,9 @@ namespace ixletor.MessageView.MimeParts.Multipart {
 		}
 
 		internal override MimePart GetDisplayPart(IDisplayPartSelector selector) {
-			// Display always comes from the signed content, never from the control part.
+			// Display always comes from the signed content, never from the control part; a body
+			// with no part has nothing to display.
+			if(mimeSignedPart == null) return null;
 			return mimeSignedPart.GetDisplayPart(selector);
 		}
 

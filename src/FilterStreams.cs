@@ -46,7 +46,11 @@ namespace ixletor.MessageView
 		{
 			if ((exception = ex) == null) return;
 
-			System.Text.StringBuilder html = new System.Text.StringBuilder((new IO.StreamReader(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources.ErrorPage.html"))).ReadToEnd());
+			System.Text.StringBuilder html;
+			using (IO.StreamReader reader = new IO.StreamReader(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources.ErrorPage.html")))
+			{
+				html = new System.Text.StringBuilder(reader.ReadToEnd());
+			}
 			
 			html.Replace("MESSAGEVIEWEXCEPTIONTYPE", ex.GetType().Name);
 			html.Replace("MESSAGEVIEWEXCEPTIONINFO", ex.ToString());
@@ -67,7 +71,7 @@ namespace ixletor.MessageView
 			if (image != null) image.Save(this.inner, image.RawFormat);			
 			this.inner.Close();
 			((HybridStream)this.inner).Reopen();
-			mimeType = MimeUtil.MimeTypeForImage(image.RawFormat);
+			if (image != null) mimeType = MimeUtil.MimeTypeForImage(image.RawFormat);
 		}
 
 		public override void Close()

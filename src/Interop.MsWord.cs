@@ -7,10 +7,12 @@ namespace ixletor.MessageView
     using System.Reflection;
 
     /// <summary>
-    /// Late-bound dual interface: each member is resolved by its DispId, so changing a DispId
-    /// rebinds the call to another member even if the .NET name stays the same.
+    /// Late-bound through IDispatch: each member is resolved by its DispId, not by its place in
+    /// the declaration, so changing a DispId rebinds the call to another member even if the .NET
+    /// name stays the same.
     /// </summary>
     [ComImport, DefaultMember("Name"), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable), Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     internal interface IMessageViewer
     {
         [DispId(100)]

@@ -160,13 +160,16 @@ namespace ixletor.MessageView
 			{
 				csstemp.Append("font-style:italic;");
 			}
-			if ((this.font.Style & FontStyle.Strikeout)==FontStyle.Strikeout)
+			// A font both struck out and underlined gets both in one text-decoration rule.
+			if ((this.font.Style & (FontStyle.Strikeout | FontStyle.Underline))==(FontStyle.Strikeout | FontStyle.Underline))
+			{
+				csstemp.Append("text-decoration:line-through underline;");
+			}
+			else if ((this.font.Style & FontStyle.Strikeout)==FontStyle.Strikeout)
 			{
 				csstemp.Append("text-decoration:line-through;");
 			}
-			// When a font is both struck out and underlined, two text-decoration rules are written
-			// and the later one, underline, takes effect.
-			if ((this.font.Style & FontStyle.Underline)==FontStyle.Underline)
+			else if ((this.font.Style & FontStyle.Underline)==FontStyle.Underline)
 			{
 				csstemp.Append("text-decoration:underline;");
 			}

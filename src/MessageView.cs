@@ -148,6 +148,20 @@ namespace ixletor.MessageView
 				{
 					components.Dispose();
 				}
+				// The view stops its loader and gives back what it registered in the shared
+				// trackers.
+				if(this.messageLoader != null)
+				{
+					this.messageLoader.Stop();
+				}
+				if(this.currentMessage != null)
+				{
+					MessageTracker.Remove(this.currentMessage);
+				}
+				if(this.style.GetBackgroundSource() != null)
+				{
+					loadController.Remove(loadController[this.style.GetBackgroundSource()]);
+				}
 			}
 			base.Dispose( disposing );
 		}

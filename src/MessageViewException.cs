@@ -19,6 +19,11 @@ namespace ixletor.MessageView
             _refString = Guid.NewGuid().ToString("N");
         }
 
+        private MessageViewException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            _refString = info.GetString("ReferenceString");
+        }
+
         public void Send()
         {
             MessageViewException.TrySend(this);
@@ -30,6 +35,7 @@ namespace ixletor.MessageView
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
+            info.AddValue("ReferenceString", _refString);
         }
 
         //PROPERTIES internal
@@ -42,13 +48,14 @@ namespace ixletor.MessageView
             // Returns false on any failure rather than throwing.
             try
             {
-                var _uploader = new WebClient();
+                using (var _uploader = new WebClient())
+                {
+                    var _sendbody = new NameValueCollection();
+                    _sendbody.Add("Product", "MessageView");
+                    _sendbody.Add("Exception", Convert.ToBase64String(Encoding.ASCII.GetBytes(ex.InnerException.ToString())));
 
-                var _sendbody = new NameValueCollection();
-                _sendbody.Add("Product", "MessageView");
-                _sendbody.Add("Exception", Convert.ToBase64String(Encoding.ASCII.GetBytes(ex.InnerException.ToString())));
-                
-                _uploader.UploadValues("http://www.reports.example/support/reporterror.php", "POST", _sendbody);
+                    _uploader.UploadValues("http://www.reports.example/support/reporterror.php", "POST", _sendbody);
+                }
                 
                 return(true);
             }

@@ -51,6 +51,11 @@ namespace ixletor.MessageView
 			{
 				components.Dispose();
 			}
+			// A disposed panel no longer listens to its view.
+			if (disposing)
+			{
+				this.BoundMessageView = null;
+			}
 			base.Dispose( disposing );
 		}
 
@@ -456,6 +461,8 @@ namespace ixletor.MessageView
 	    		
 			// Draw string
 			e.Graphics.DrawString(this.Text, menuFont, TextBrush, textRect, strFormat);
+			TextBrush.Dispose();
+			strFormat.Dispose();
 		}
 
 		private void PreviewMenu_MeasureItem(object sender, MeasureItemEventArgs e)
@@ -463,6 +470,7 @@ namespace ixletor.MessageView
 			System.Drawing.Font menuFont = System.Windows.Forms.SystemInformation.MenuFont;
 			System.Drawing.StringFormat strFormat = new System.Drawing.StringFormat();
 			System.Drawing.SizeF size = e.Graphics.MeasureString(Text, menuFont, 1000, strFormat);
+			strFormat.Dispose();
 			e.ItemWidth = (int)Math.Ceiling(size.Width) + image.Width + 16;
 			e.ItemHeight = Math.Max((int)Math.Ceiling(size.Height), image.Height) + 8;
 		}
@@ -513,6 +521,7 @@ namespace ixletor.MessageView
 					part.WriteToFile(fbd.SelectedPath + AttachmentFileName(part.Filename));
 				}
 			}
+			fbd.Dispose();
             			
 			base.OnClick (e);
 		}

@@ -67,9 +67,9 @@ namespace ixletor.MessageView
 		public override void Refresh()
 		{
 			if(browser == null)
-				throw new InvalidActiveXStateException("Navigate", ActiveXInvokeKind.MethodInvoke);
+				throw new InvalidActiveXStateException("Refresh", ActiveXInvokeKind.MethodInvoke);
 
-			browser.Close();
+			browser.Refresh();
 			base.Refresh ();
 		}
 

@@ -170,6 +170,8 @@ namespace ixletor.MessageView.Tests
             copy.DownloadSounds = false;
 
             Assert.Equal(SecurityFlags.Encrypted | (SecurityFlags)2032 & ~SecurityFlags.AllowSounds, copy.GetFlags());
+            // The shared template itself cannot be changed.
+            Assert.Throws<NotSupportedException>(() => DownloadControlSet.MediumTemplate.ExecuteScripts = true);
             Assert.Equal((SecurityFlags)2032, DownloadControlSet.MediumTemplate.GetFlags());
         }
 

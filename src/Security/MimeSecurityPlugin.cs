@@ -105,34 +105,42 @@ namespace ixletor.MessageView.Security {
 
 		public override bool DownloadImages {
 			get { return base.DownloadImages; }
+			set { throw new NotSupportedException(); }
 		}
 
 		public override bool DownloadVideos {
 			get { return base.DownloadVideos; }
+			set { throw new NotSupportedException(); }
 		}
 
 		public override bool DownloadSounds {
 			get { return base.DownloadSounds; }
+			set { throw new NotSupportedException(); }
 		}
 
 		public override bool ExecuteScripts {
 			get { return base.ExecuteScripts; }
+			set { throw new NotSupportedException(); }
 		}
 
 		public override bool ExecuteJavaApplets {
 			get { return base.ExecuteJavaApplets; }
+			set { throw new NotSupportedException(); }
 		}
 
 		public override bool DownloadActiveX {
 			get { return base.DownloadActiveX; }
+			set { throw new NotSupportedException(); }
 		}
 
 		public override bool ExecuteActiveX {
 			get { return base.ExecuteActiveX; }
+			set { throw new NotSupportedException(); }
 		}
 
 		public override bool DownloadFrames {
 			get { return base.DownloadFrames; }
+			set { throw new NotSupportedException(); }
 		}
 	}
 }

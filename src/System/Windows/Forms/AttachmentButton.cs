@@ -78,7 +78,7 @@ namespace System.Windows.Forms
 				{
 					if(this.ClientRectangle.Contains(this.PointToClient(Control.MousePosition)))
 					{
-						_g.FillRectangle(new SolidBrush(this.BackColor), 1, 1, this.ClientSize.Width - 1, this.ClientSize.Height - 1);
+						using (SolidBrush back = new SolidBrush(this.BackColor)) _g.FillRectangle(back, 1, 1, this.ClientSize.Width - 1, this.ClientSize.Height - 1);
 
 						ControlPaint.DrawBorder(_g, new Rectangle(0, 0, this.Width, this.Height), 
 							Color.White, 1, ButtonBorderStyle.Solid, Color.White, 1, ButtonBorderStyle.Solid,
@@ -89,13 +89,13 @@ namespace System.Windows.Forms
 					}
 				}
 
-				_g.FillRectangle(new SolidBrush(this.BackColor), 0, 0, this.ClientSize.Width, this.ClientSize.Height);
+				using (SolidBrush back = new SolidBrush(this.BackColor)) _g.FillRectangle(back, 0, 0, this.ClientSize.Width, this.ClientSize.Height);
 				// At rest the image is drawn greyed; the full-colour image appears only on hover
 				// or press.
 				ControlPaint.DrawImageDisabled(_g, this.Image, 4, 3, this.BackColor);
 			}
 			else
-				_g.FillRectangle(new SolidBrush(this.BackColor), 0, 0, this.ClientSize.Width, this.ClientSize.Height);
+				using (SolidBrush back = new SolidBrush(this.BackColor)) _g.FillRectangle(back, 0, 0, this.ClientSize.Width, this.ClientSize.Height);
 		}
 
 		protected override void OnMouseEnter(EventArgs e)
@@ -119,7 +119,7 @@ namespace System.Windows.Forms
 			{
 				_g = this.CreateGraphics();
 
-				_g.FillRectangle(new SolidBrush(this.BackColor), 0, 0, this.ClientSize.Width, this.ClientSize.Height);
+				using (SolidBrush back = new SolidBrush(this.BackColor)) _g.FillRectangle(back, 0, 0, this.ClientSize.Width, this.ClientSize.Height);
 				ControlPaint.DrawImageDisabled(_g, this.Image, 4, 3, this.BackColor);
 				_g.Dispose();
 			}

@@ -20,7 +20,7 @@ namespace System.Windows.Forms
 			using(var _format = new StringFormat(StringFormatFlags.NoWrap))
 			{
 				_format.Trimming = StringTrimming.EllipsisCharacter;
-				e.Graphics.DrawString(this.Text, this.Font, _txtBrush, 0.0f, 0.0f, _format);
+				e.Graphics.DrawString(this.Text, this.Font, _txtBrush, this.ClientRectangle, _format);
 			}
 		}
 

@@ -69,7 +69,7 @@ namespace ixletor.MessageView
 			if(browser == null)
 				throw new InvalidActiveXStateException("Refresh", ActiveXInvokeKind.MethodInvoke);
 
-			browser.Refresh();
+			browser.Close();
 			base.Refresh ();
 		}
 

@@ -13,19 +13,19 @@ namespace ixletor.MessageView
     /// </summary>
     [ComImport, DefaultMember("Name"), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable), Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E")]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-    internal interface IMessageViewer
+    internal interface IWebBrowser2
     {
         [DispId(100)]
-        void Show();
+        void GoBack();
 
         [DispId(101)]
-        void Hide();
+        void GoForward();
 
         [DispId(102)]
-        void Refresh();
+        void GoHome();
 
         [DispId(103)]
-        void Print();
+        void GoSearch();
 
         /// <summary>
         /// The optional arguments are passed by reference as object so they marshal as VARIANT
@@ -40,163 +40,163 @@ namespace ixletor.MessageView
         /// keep them as they are.
         /// </summary>
         [DispId(-550)]
-        void Close();
+        void Refresh();
 
         [DispId(105)]
-        void Attach([In] ref object target);
+        void Refresh2([In] ref object level);
 
         [DispId(106)]
-        void Reset();
+        void Stop();
 
         [DispId(300)]
-        void Activate();
+        void Quit();
 
         /// <summary>
-        /// Width and height go in and come back, so the caller receives the size the viewer
+        /// Width and height go in and come back, so the caller receives the size the browser
         /// actually applied.
         /// </summary>
         [DispId(301)]
-        void Resize([In, Out] ref int width, [In, Out] ref int height);
+        void ClientToWindow([In, Out] ref int width, [In, Out] ref int height);
 
         /// <summary>
         /// The value is marshaled as a VARIANT, so it must be a type that COM can convert.
         /// </summary>
         [DispId(302)]
-        void AddHeader([MarshalAs(UnmanagedType.BStr)] string name, object value);
+        void PutProperty([MarshalAs(UnmanagedType.BStr)] string property, object value);
 
         [DispId(303)]
-        object GetHeader([MarshalAs(UnmanagedType.BStr)] string name);
+        object GetProperty([MarshalAs(UnmanagedType.BStr)] string property);
 
         [DispId(500)]
-        void Execute([In] ref object target, [In] ref object flags, [In] ref object targetFrameName, [In] ref object postData, [In] ref object headers);
+        void Navigate2([In] ref object url, [In] ref object flags, [In] ref object targetFrameName, [In] ref object postData, [In] ref object headers);
 
         [DispId(501)]
-        int ReadStatus(int command);
+        int QueryStatusWB(int command);
 
         [DispId(502)]
-        void SelectRange(int command, int options, [In] ref object input, [In, Out] ref object output);
+        void ExecWB(int command, int options, [In] ref object input, [In, Out] ref object output);
 
         [DispId(503)]
-        void Transfer([In] ref object source, [In] ref object target, [In] ref object size);
+        void ShowBrowserBar([In] ref object classId, [In] ref object show, [In] ref object size);
 
         /// <summary>
         /// VariantBool marshals true as -1 and false as 0; without the attribute the return would
         /// be read as a four-byte Win32 BOOL.
         /// </summary>
         [DispId(555)]
-        bool Visible { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+        bool AddressBar { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
 
         /// <summary>
         /// These getters return IDispatch references, which a caller can only use through late
         /// binding or a cast to a known interface.
         /// </summary>
         [DispId(200)]
-        object Parent { [return: MarshalAs(UnmanagedType.IDispatch)] get; }
+        object Application { [return: MarshalAs(UnmanagedType.IDispatch)] get; }
 
         [DispId(212)]
-        bool IsLoaded { [return: MarshalAs(UnmanagedType.VariantBool)] get; }
+        bool Busy { [return: MarshalAs(UnmanagedType.VariantBool)] get; }
 
         [DispId(202)]
-        object Owner { [return: MarshalAs(UnmanagedType.IDispatch)] get; }
+        object Container { [return: MarshalAs(UnmanagedType.IDispatch)] get; }
 
         [DispId(203)]
         object Document { [return: MarshalAs(UnmanagedType.IDispatch)] get; }
 
         [DispId(400)]
-        string Title { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        string FullName { [return: MarshalAs(UnmanagedType.BStr)] get; }
 
         [DispId(407)]
-        bool Enabled { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+        bool FullScreen { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
 
         [DispId(209)]
-        int Zoom { get; set; }
+        int Height { get; set; }
 
         [DispId(-515)]
-        int Left { get; }
+        int HWND { get; }
 
         [DispId(206)]
-        int Top { get; set; }
+        int Left { get; set; }
 
         [DispId(210)]
-        string Caption { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        string LocationName { [return: MarshalAs(UnmanagedType.BStr)] get; }
 
         [DispId(211)]
-        string Status { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        string LocationURL { [return: MarshalAs(UnmanagedType.BStr)] get; }
 
         [DispId(406)]
-        bool AutoScroll { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+        bool MenuBar { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
 
         /// <summary>
         /// DispId 0 is the default member, the one a client reads when it uses the object itself as
         /// a value.
         /// </summary>
         [DispId(0)]
-        string Text { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        string Name { [return: MarshalAs(UnmanagedType.BStr)] get; }
 
         [DispId(550)]
-        bool Selected { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+        bool Offline { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
 
         [DispId(201)]
-        object Context { [return: MarshalAs(UnmanagedType.IDispatch)] get; }
+        object Parent { [return: MarshalAs(UnmanagedType.IDispatch)] get; }
 
         [DispId(401)]
-        string Source { [return: MarshalAs(UnmanagedType.BStr)] get; }
-
-        [DispId(-525)]
-        int Handle { get; }
-
-        [DispId(552)]
-        bool Locked { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
-
-        [DispId(553)]
-        bool Focused { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
-
-        [DispId(556)]
-        bool Modal { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
-
-        [DispId(551)]
-        bool Resizable { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
-
-        [DispId(403)]
-        bool Editable { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
-
-        [DispId(404)]
-        string Label { [return: MarshalAs(UnmanagedType.BStr)] get; set; }
-
-        [DispId(554)]
-        bool Printable { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
-
-        [DispId(405)]
-        int Columns { get; set; }
-
-        [DispId(207)]
-        int Rows { get; set; }
-
-        [DispId(204)]
-        bool IsDirty { [return: MarshalAs(UnmanagedType.VariantBool)] get; }
-
-        [DispId(205)]
         string Path { [return: MarshalAs(UnmanagedType.BStr)] get; }
 
+        [DispId(-525)]
+        int ReadyState { get; }
+
+        [DispId(552)]
+        bool RegisterAsBrowser { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+
+        [DispId(553)]
+        bool RegisterAsDropTarget { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+
+        [DispId(556)]
+        bool Resizable { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+
+        [DispId(551)]
+        bool Silent { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+
+        [DispId(403)]
+        bool StatusBar { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+
+        [DispId(404)]
+        string StatusText { [return: MarshalAs(UnmanagedType.BStr)] get; set; }
+
+        [DispId(554)]
+        bool TheaterMode { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+
+        [DispId(405)]
+        int ToolBar { get; set; }
+
+        [DispId(207)]
+        int Top { get; set; }
+
+        [DispId(204)]
+        bool TopLevelContainer { [return: MarshalAs(UnmanagedType.VariantBool)] get; }
+
+        [DispId(205)]
+        string Type { [return: MarshalAs(UnmanagedType.BStr)] get; }
+
         [DispId(402)]
-        bool Marked { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
+        bool Visible { [return: MarshalAs(UnmanagedType.VariantBool)] get; set; }
 
         [DispId(208)]
-        int Index { get; set; }
+        int Width { get; set; }
     }
 
     /// <summary>
-    /// Member order defines the vtable layout: the inherited IDocHostUiHandler slots come first and
-    /// Seek follows them, so nothing may be reordered or inserted.
+    /// Member order defines the vtable layout: the inherited IDocHostUIHandler slots come first and
+    /// GetOverrideKeyPath follows them, so nothing may be reordered or inserted.
     /// </summary>
     [ComImport, Guid("3050f6d0-98b5-11cf-bb82-00aa00bdce0b")]
-    internal interface IHtmlWindowHost : IDocHostUiHandler
+    internal interface IDocHostUIHandler2 : IDocHostUIHandler
     {
         /// <summary>
         /// The key is passed by reference as a BSTR, so the callee may replace it and the caller
         /// must read the updated string afterwards.
         /// </summary>
-        void Seek([MarshalAs(UnmanagedType.BStr)] ref string key, uint reserved);
+        void GetOverrideKeyPath([MarshalAs(UnmanagedType.BStr)] ref string key, uint reserved);
     }
 
     /// <summary>
@@ -204,95 +204,95 @@ namespace ixletor.MessageView
     /// does not matter but the DispIds do.
     /// </summary>
     [ComImport, TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("34A715A0-6587-11D0-924A-0020AFC7AC4D")]
-    internal interface IEditorCommands
+    internal interface DWebBrowserEvents2
     {
         [DispId(102)]
-        void Insert([MarshalAs(UnmanagedType.BStr)] string text);
+        void StatusTextChange([MarshalAs(UnmanagedType.BStr)] string text);
 
         [DispId(108)]
-        void MoveCursor(int x, int y);
+        void ProgressChange(int progress, int progressMax);
 
         [DispId(105)]
-        void SetFlag(int flag, [MarshalAs(UnmanagedType.VariantBool)] bool enabled);
+        void CommandStateChange(int command, [MarshalAs(UnmanagedType.VariantBool)] bool enable);
 
         [DispId(106)]
-        void Save();
+        void DownloadBegin();
 
         [DispId(113)]
-        void Rename([MarshalAs(UnmanagedType.BStr)] string name);
+        void TitleChange([MarshalAs(UnmanagedType.BStr)] string text);
 
         [DispId(112)]
-        void Delete([MarshalAs(UnmanagedType.BStr)] string name);
+        void PropertyChange([MarshalAs(UnmanagedType.BStr)] string property);
 
         /// <summary>
         /// The cancel flag is in/out; setting it to true during the call tells the source to stop
         /// the pending action.
         /// </summary>
         [DispId(250)]
-        void Invoke([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object url, [In] ref object flags, [In] ref object targetFrameName, [In] ref object postData, [In] ref object headers, [In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
+        void BeforeNavigate2([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object url, [In] ref object flags, [In] ref object targetFrameName, [In] ref object postData, [In] ref object headers, [In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
 
         [DispId(251)]
-        void Apply([In, Out, MarshalAs(UnmanagedType.IDispatch)] ref object target, [In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
+        void NewWindow2([In, Out, MarshalAs(UnmanagedType.IDispatch)] ref object target, [In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
 
         [DispId(252)]
-        void OnPropertyChanged([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object url);
+        void NavigateComplete2([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object url);
 
         [DispId(259)]
-        void Open([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object url);
+        void DocumentComplete([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object url);
 
         [DispId(253)]
-        void Quit();
+        void OnQuit();
 
         [DispId(254)]
-        void SetModified([MarshalAs(UnmanagedType.VariantBool)] bool value);
+        void OnVisible([MarshalAs(UnmanagedType.VariantBool)] bool value);
 
         [DispId(255)]
-        void SetRootVisible([MarshalAs(UnmanagedType.VariantBool)] bool value);
+        void OnToolBar([MarshalAs(UnmanagedType.VariantBool)] bool value);
 
         [DispId(256)]
-        void SetReadOnly([MarshalAs(UnmanagedType.VariantBool)] bool value);
+        void OnMenuBar([MarshalAs(UnmanagedType.VariantBool)] bool value);
 
         [DispId(257)]
-        void SetDirection([MarshalAs(UnmanagedType.VariantBool)] bool value);
+        void OnStatusBar([MarshalAs(UnmanagedType.VariantBool)] bool value);
 
         [DispId(260)]
-        void SetHidden([MarshalAs(UnmanagedType.VariantBool)] bool value);
+        void OnTheaterMode([MarshalAs(UnmanagedType.VariantBool)] bool value);
 
         [DispId(264)]
-        void SetMode(int value);
+        void WindowSetLeft(int value);
 
         [DispId(265)]
-        void SetLevel(int value);
+        void WindowSetTop(int value);
 
         [DispId(266)]
-        void SetOrder(int value);
+        void WindowSetWidth(int value);
 
         [DispId(267)]
-        void SetDepth(int value);
+        void WindowSetHeight(int value);
 
         [DispId(263)]
-        void TryChange([MarshalAs(UnmanagedType.VariantBool)] bool value, [In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
+        void WindowClosing([MarshalAs(UnmanagedType.VariantBool)] bool isChildWindow, [In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
 
         [DispId(268)]
-        void Swap([In, Out] ref int first, [In, Out] ref int second);
+        void ClientToHostWindow([In, Out] ref int width, [In, Out] ref int height);
 
         [DispId(269)]
-        void SetTone(int value);
+        void SetSecureLockIcon(int value);
 
         [DispId(270)]
-        void Confirm([In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
+        void FileDownload([In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
 
         [DispId(271)]
-        void OnNewWindow([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object url, [In] ref object frame, [In] ref object statusCode, [In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
+        void NavigateError([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object url, [In] ref object frame, [In] ref object statusCode, [In, Out, MarshalAs(UnmanagedType.VariantBool)] ref bool cancel);
 
         [DispId(225)]
-        void Select([MarshalAs(UnmanagedType.IDispatch)] object item);
+        void PrintTemplateInstantiation([MarshalAs(UnmanagedType.IDispatch)] object source);
 
         [DispId(226)]
-        void Unselect([MarshalAs(UnmanagedType.IDispatch)] object item);
+        void PrintTemplateTeardown([MarshalAs(UnmanagedType.IDispatch)] object source);
 
         [DispId(227)]
-        void Connect([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object first, [In] ref object second);
+        void UpdatePageStatus([MarshalAs(UnmanagedType.IDispatch)] object source, [In] ref object page, [In] ref object done);
 
         /// <summary>
         /// These large negative DispIds lie in a reserved range of the dispatch id space, and must

@@ -7,10 +7,10 @@ namespace ixletor.MessageView
     /// <summary>
     /// Single-bit values, meant to be combined with bitwise OR.
     /// </summary>
-    internal enum ViewFlags : uint
+    internal enum DOCHOSTUIFLAG : uint
     {
-        Scrollable = 0x8,
-        SuppressPrompt = 0x200000
+        ScrollNo = 0x8,
+        No3DOuterBorder = 0x200000
     }
 
     internal enum LoadState
@@ -23,26 +23,22 @@ namespace ixletor.MessageView
     /// the fields or changing their types breaks the marshaling.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct ItemDescriptor
+    internal struct DOCHOSTUIINFO
     {
+        public uint Size;
         public uint Flags;
-        public uint Index;
-        public uint Count;
+        public uint DoubleClick;
         [MarshalAs(UnmanagedType.BStr)]
-        public string Title;
+        public string HostCss;
         [MarshalAs(UnmanagedType.BStr)]
-        public string Description;
+        public string HostNamespaces;
     }
 
     [StructLayout(LayoutKind.Sequential)]
-    internal struct ByteRange
+    internal struct OLECMD
     {
-        /// <summary>
-        /// Offset is signed while Length is unsigned, matching the native pair; an offset can be
-        /// negative but a length cannot.
-        /// </summary>
-        public long Offset;
-        public ulong Length;
+        public long CommandId;
+        public ulong Flags;
     }
 
     /// <summary>
@@ -50,48 +46,48 @@ namespace ixletor.MessageView
     /// must match the native interface.
     /// </summary>
     [ComImport, Guid("79eac9e5-baf9-11ce-8c82-00aa004ba90b"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    internal interface IItemBinder
+    internal interface IInternetProtocolSink
     {
-        void GetId([In] ref int id);
-        void SetName(HostKeyCode code, [MarshalAs(UnmanagedType.LPWStr)] string name);
-        void SetRange(HostFlags flags, uint start, uint end);
-        void SetLabel(int kind, uint index, [MarshalAs(UnmanagedType.LPWStr)] string label);
+        void Switch([In] ref int protocolData);
+        void ReportProgress(BINDSTATUS status, [MarshalAs(UnmanagedType.LPWStr)] string statusText);
+        void ReportData(BSCF flags, uint progress, uint progressMax);
+        void ReportResult(int result, uint error, [MarshalAs(UnmanagedType.LPWStr)] string resultText);
     }
 
     [ComImport, Guid("79eac9e4-baf9-11ce-8c82-00aa004ba90b"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    internal interface IDownloadCallback
+    internal interface IInternetProtocol
     {
-        void Start([MarshalAs(UnmanagedType.LPWStr)] string url, IItemBinder binder, IntPtr context, int flags, IntPtr reserved);
-        void GetProgress([In] ref int progress);
-        void OnProgress(int current, int maximum);
-        void OnStateChanged(int state);
-        void Begin();
-        void Finish();
+        void Start([MarshalAs(UnmanagedType.LPWStr)] string url, IInternetProtocolSink sink, IntPtr bindInfo, int flags, IntPtr reserved);
+        void Continue([In] ref int protocolData);
+        void Abort(int reason, int options);
+        void Terminate(int options);
+        void Suspend();
+        void Resume();
         /// <summary>
         /// PreserveSig returns the raw HRESULT instead of throwing, so the caller must check
         /// success and non-error codes itself, together with the out count.
         /// </summary>
         [PreserveSig]
         int Read(IntPtr buffer, int size, out int read);
-        void ReadLong(long offset, int origin, out long position);
-        void Abort(int reason);
-        void Cancel();
+        void Seek(long offset, int origin, out long position);
+        void LockRequest(int options);
+        void UnlockRequest();
     }
 
     [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("79eac9e7-baf9-11ce-8c82-00aa004ba90b")]
-    internal interface IAsyncMessageLoader
+    internal interface IInternetSession
     {
         /// <summary>
-        /// The names array marshals as an array of wide-string pointers; count must equal its
+        /// The patterns array marshals as an array of wide-string pointers; count must equal its
         /// length.
         /// </summary>
-        void Load([MarshalAs(UnmanagedType.Interface)] IInstanceFactory factory, ref Guid classId, [MarshalAs(UnmanagedType.LPWStr)] string protocol, uint count, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr)] string[] names, uint flags);
-        void Bind(IntPtr target, [MarshalAs(UnmanagedType.LPWStr)] string name);
-        void BindTo(IntPtr target, ref Guid classId, [MarshalAs(UnmanagedType.LPWStr)] string name);
-        void Unbind(IntPtr target, [MarshalAs(UnmanagedType.LPWStr)] string name);
-        void Begin(IntPtr context, [MarshalAs(UnmanagedType.LPWStr)] string url, IntPtr sink, IntPtr info, IDownloadCallback callback, uint flags);
-        void Post(uint code, IntPtr data, uint size, uint flags);
-        void Notify(uint code, IntPtr data, uint size, uint flags);
+        void RegisterNameSpace([MarshalAs(UnmanagedType.Interface)] IClassFactory factory, ref Guid classId, [MarshalAs(UnmanagedType.LPWStr)] string protocol, uint count, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr)] string[] patterns, uint reserved);
+        void UnregisterNameSpace(IntPtr factory, [MarshalAs(UnmanagedType.LPWStr)] string protocol);
+        void RegisterMimeFilter(IntPtr factory, ref Guid classId, [MarshalAs(UnmanagedType.LPWStr)] string type);
+        void UnregisterMimeFilter(IntPtr factory, [MarshalAs(UnmanagedType.LPWStr)] string type);
+        void CreateBinding(IntPtr bindContext, [MarshalAs(UnmanagedType.LPWStr)] string url, IntPtr outer, IntPtr unknown, IInternetProtocol protocol, uint option);
+        void SetSessionOption(uint option, IntPtr buffer, uint length, uint reserved);
+        void GetSessionOption(uint option, IntPtr buffer, uint length, uint reserved);
     }
 
     /// <summary>
@@ -99,13 +95,13 @@ namespace ixletor.MessageView
     /// interface's order and signatures.
     /// </summary>
     [ComImport, Guid("00000001-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    internal interface IInstanceFactory
+    internal interface IClassFactory
     {
         /// <summary>
         /// Instance is a raw interface pointer carrying its own reference, which the receiver has
         /// to release.
         /// </summary>
-        void Create(IntPtr outer, ref Guid interfaceId, out IntPtr instance);
+        void CreateInstance(IntPtr outer, ref Guid interfaceId, out IntPtr instance);
         void LockServer([MarshalAs(UnmanagedType.Bool)] bool flag);
     }
 

@@ -20,7 +20,7 @@ namespace ixletor.MessageView
 	/// throws when validation fails.
 	/// </summary>
 	[LicenseProvider(typeof(BetaLicenseProvider))]
-	public sealed class MessageView:System.Windows.Forms.UserControl,IDocHostUiHandler,IClientSite,IHostShowUi
+	public sealed class MessageView:System.Windows.Forms.UserControl,IDocHostUIHandler,IOleClientSite,IDocHostShowUI
 	{
 		#region Component Designer generated code
 		private System.ComponentModel.Container components=null;
@@ -56,8 +56,8 @@ namespace ixletor.MessageView
 		private ixletor.MessageView.WebBrowserHost browser;
 		private System.ComponentModel.CancelEventHandler abortedHandler;
 		private System.EventHandler currentMessageChangedHandler;
-		private ixletor.MessageView.IWebCommandTarget commandTarget;
-		private ixletor.MessageView.IAsyncMessageLoader internetSession;
+		private ixletor.MessageView.IOleCommandTarget commandTarget;
+		private ixletor.MessageView.IInternetSession internetSession;
 		private ixletor.MessageView.MessageStyle style;
 		private ixletor.MessageView.MimeMessageRFC822 currentMessage;
 		private ixletor.MessageView.MessageLoader messageLoader;
@@ -129,7 +129,7 @@ namespace ixletor.MessageView
 				
 				// Register "cid" protocol
 				ProtocolFactory.CoInternetGetSession(0,out this.internetSession,0);
-				this.internetSession.Load((IInstanceFactory)MessageProtocolHandler.Factory,ref MessageProtocolHandler.ClassId,"cid",0,null,0);
+				this.internetSession.RegisterNameSpace(MessageProtocolHandler.Factory,ref MessageProtocolHandler.ClassId,"cid",0,null,0);
 				
 				// Init object
 				this.ClearView();
@@ -184,8 +184,8 @@ namespace ixletor.MessageView
 			this.browser.OcxState=((System.Windows.Forms.AxHost.State)(resources.GetObject("axWebBrowser1.OcxState")));
 			this.browser.Size=new System.Drawing.Size(392,272);
 			this.browser.TabIndex=0;
-			// A new-window request clears the view.
-			this.browser.NewWindowRequested+=new EventHandler(this.OnNewWindowRequested);
+			// A navigation error clears the view.
+			this.browser.NavigateError+=new EventHandler(this.OnNavigateError);
 			this.contextMenu1.MenuItems.AddRange(new MenuItem[] {this.copyToolStripMenuItem,this.printToolStripMenuItem,this.selectAllToolStripMenuItem});
 			this.copyToolStripMenuItem.Index=0;
 			this.copyToolStripMenuItem.Shortcut=Shortcut.CtrlC;
@@ -612,14 +612,14 @@ namespace ixletor.MessageView
 			catch {}
 		}
 		
-		void IDocHostUiHandler.ShowContextMenu(uint dwID,ref ScreenPoint ppt,[MarshalAs(UnmanagedType.IUnknown)] object pcmdtReserved,[MarshalAs(UnmanagedType.IDispatch)] object pdispReserved)
+		void IDocHostUIHandler.ShowContextMenu(uint dwID,ref POINT ppt,[MarshalAs(UnmanagedType.IUnknown)] object pcmdtReserved,[MarshalAs(UnmanagedType.IDispatch)] object pdispReserved)
 		{
 			switch (this.contextMenuMode)
 			{
 				case ContextMenuMode.MessageView:
 					// The command target is stored only after Show returns; any failure passes
 					// control back to the browser's default menu.
-					try{this.contextMenu1.Show(this,base.PointToClient(new Point(ppt.X,ppt.Y)));this.commandTarget=(IWebCommandTarget)pcmdtReserved;}
+					try{this.contextMenu1.Show(this,base.PointToClient(new Point(ppt.X,ppt.Y)));this.commandTarget=(IOleCommandTarget)pcmdtReserved;}
 					catch {Marshal.ThrowExceptionForHR(HResultDefaultAction);}
 					break;
 				// Returning without an exception reports the menu as handled, so no menu appears.
@@ -633,32 +633,29 @@ namespace ixletor.MessageView
 			}
 		}
 
-		void IDocHostUiHandler.GetHostInfo(ref ItemDescriptor pInfo)
+		void IDocHostUIHandler.GetHostInfo(ref DOCHOSTUIINFO pInfo)
 		{
 			if (!this.style.show3DBorderEnabled)
 			{
-				// Bit 0x200000 is set when the 3D border is turned off.
-				pInfo.Index=pInfo.Index | 2097152u;
+				pInfo.Flags=pInfo.Flags | (uint)DOCHOSTUIFLAG.No3DOuterBorder;
 			}
 			if (!this.style.autoScrollEnabled)
 			{
-				// Bit 0x8 is set when auto scroll is turned off.
-				pInfo.Index=pInfo.Index | 8u;
+				pInfo.Flags=pInfo.Flags | (uint)DOCHOSTUIFLAG.ScrollNo;
 			}
-			pInfo.Count=0;
+			pInfo.DoubleClick=0;
 			// The generated CSS is sent to the browser as the host's style sheet on each call.
-			pInfo.Title=this.style.GetCss();
-			// The structure's own size is written into Flags.
-			pInfo.Flags=(uint)Marshal.SizeOf(typeof(ItemDescriptor));
+			pInfo.HostCss=this.style.GetCss();
+			pInfo.Size=(uint)Marshal.SizeOf(typeof(DOCHOSTUIINFO));
 		}
 
-		void IDocHostUiHandler.ShowUi(uint dwID,ref object pActiveObject,ref object pCommandTarget,ref object pFrame,ref object pDoc)
+		void IDocHostUIHandler.ShowUI(uint dwID,ref object pActiveObject,ref object pCommandTarget,ref object pFrame,ref object pDoc)
 		{
 			// S_FALSE lets the browser show its own UI.
 			throw new COMException(string.Empty,HResultFalse);
 		}
 
-		void IDocHostUiHandler.SaveObject()
+		void IDocHostUIHandler.SaveObject()
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
@@ -666,98 +663,98 @@ namespace ixletor.MessageView
 		/// <summary>
 		/// Returns S_OK and does nothing.
 		/// </summary>
-		void IDocHostUiHandler.ShowObject()
+		void IDocHostUIHandler.ShowObject()
 		{
 		}
 
-		void IDocHostUiHandler.EnableModeless(int fEnable)
-		{
-			throw new COMException(string.Empty,HResultNotImplemented);
-		}
-
-		void IDocHostUiHandler.OnDocWindowActivate(int fActivate)
+		void IDocHostUIHandler.EnableModeless(int fEnable)
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		void IDocHostUiHandler.OnFrameWindowActivate(int fActivate)
+		void IDocHostUIHandler.OnDocWindowActivate(int fActivate)
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		void IDocHostUiHandler.ResizeBorder(ref BorderRect prcBorder,int pUIWindow,int fRameWindow)
+		void IDocHostUIHandler.OnFrameWindowActivate(int fActivate)
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		uint IDocHostUiHandler.TranslateAccelerator(ref WindowMessage lpMsg,ref Guid pguidCmdGroup,uint nCmdID)
+		void IDocHostUIHandler.ResizeBorder(ref RECT prcBorder,int pUIWindow,int fRameWindow)
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		void IDocHostUiHandler.GetOptionKeyPath([MarshalAs(UnmanagedType.BStr)] ref string pchKey,uint dw)
+		uint IDocHostUIHandler.TranslateAccelerator(ref MSG lpMsg,ref Guid pguidCmdGroup,uint nCmdID)
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		object IDocHostUiHandler.GetContainer(ref object pDropTarget)
+		void IDocHostUIHandler.GetOptionKeyPath([MarshalAs(UnmanagedType.BStr)] ref string pchKey,uint dw)
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		object IDocHostUiHandler.RequestNewObjectLayout()
+		object IDocHostUIHandler.GetContainer(ref object pDropTarget)
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		uint IDocHostUiHandler.TranslateUrl(uint dwTranslate,[MarshalAs(UnmanagedType.BStr)] string pchURLIn,[MarshalAs(UnmanagedType.BStr)] ref string ppchURLOut)
+		object IDocHostUIHandler.RequestNewObjectLayout()
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		IDataObject IDocHostUiHandler.FilterDataObject(IDataObject pDO)
+		uint IDocHostUIHandler.TranslateUrl(uint dwTranslate,[MarshalAs(UnmanagedType.BStr)] string pchURLIn,[MarshalAs(UnmanagedType.BStr)] ref string ppchURLOut)
+		{
+			throw new COMException(string.Empty,HResultNotImplemented);
+		}
+
+		IDataObject IDocHostUIHandler.FilterDataObject(IDataObject pDO)
 		{
 			// S_FALSE means the data object is not replaced.
 			throw new COMException(string.Empty,HResultFalse);
 		}
 		
-		void IClientSite.SaveObject()
+		void IOleClientSite.SaveObject()
 		{
 			throw new COMException(string.Empty,HResultFail);
 		}
 
-		void IClientSite.GetMoniker(uint dwAssign,uint dwWhichMoniker,ref object ppmk)
+		void IOleClientSite.GetMoniker(uint dwAssign,uint dwWhichMoniker,ref object ppmk)
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		void IClientSite.GetContainer(ref object ppContainer)
+		void IOleClientSite.GetContainer(ref object ppContainer)
 		{
 			throw new COMException(string.Empty,HResultNoInterface);
 		}
 
-		void IClientSite.ShowObject()
+		void IOleClientSite.ShowObject()
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		void IClientSite.OnShowWindow(bool fShow)
+		void IOleClientSite.OnShowWindow(bool fShow)
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 
-		void IClientSite.RequestNewObjectLayout()
+		void IOleClientSite.RequestNewObjectLayout()
 		{
 			throw new COMException(string.Empty,HResultNotImplemented);
 		}
 		
-		void IHostShowUi.ShowHostMessage([In()] ref object hwnd, [MarshalAs(UnmanagedType.LPWStr)] string lpstrText, [MarshalAs(UnmanagedType.LPWStr)] string lpstrCaption, uint dwType, [MarshalAs(UnmanagedType.LPWStr)] string lpstrHelpFile, uint dwHelpContext, out int plResult)
+		void IDocHostShowUI.ShowMessage([In()] ref object hwnd, [MarshalAs(UnmanagedType.LPWStr)] string lpstrText, [MarshalAs(UnmanagedType.LPWStr)] string lpstrCaption, uint dwType, [MarshalAs(UnmanagedType.LPWStr)] string lpstrHelpFile, uint dwHelpContext, out int plResult)
 		{
 			// Zero is reported as the result, and the browser's message box is not shown.
 			plResult=0;
 		}
 		
-		void IHostShowUi.ShowHostHelp([In()] ref object hwnd, [MarshalAs(UnmanagedType.LPWStr)] string pszHelpFile, uint uCommand, uint dwData,ScreenPoint ptMouse, [MarshalAs(UnmanagedType.IDispatch)] object pDispatchObjectHit)
+		void IDocHostShowUI.ShowHelp([In()] ref object hwnd, [MarshalAs(UnmanagedType.LPWStr)] string pszHelpFile, uint uCommand, uint dwData,POINT ptMouse, [MarshalAs(UnmanagedType.IDispatch)] object pDispatchObjectHit)
 		{
 		}
 
@@ -771,7 +768,7 @@ namespace ixletor.MessageView
 			return (int)this.DownloadControlSet.GetFlags();
 		}
 		
-		private void OnNewWindowRequested(System.Object sender,System.EventArgs e)
+		private void OnNavigateError(System.Object sender,System.EventArgs e)
 		{
 			this.ClearView();
 		}

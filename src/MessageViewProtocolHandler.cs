@@ -11,13 +11,13 @@ namespace ixletor.MessageView
 	/// <summary>
 	/// Serves message parts, images, resources and error pages to the browser.
 	/// </summary>	
-	internal class MessageProtocolHandler : IDownloadCallback
+	internal class MessageProtocolHandler : IInternetProtocol
 	{
 		Stream dataStreamGen = null;
 		string commandGen = null;
 		string mimeTypeGen = null;
 		MimeMessageRFC822 messageGen			= null;
-		IItemBinder sinkGen						= null;
+		IInternetProtocolSink sinkGen						= null;
 		long totalBytesBufferPopulatedGen		= 0;
 		long contentLengthGen					= 0;
 		bool downloadFinishedGen				= false;
@@ -28,9 +28,9 @@ namespace ixletor.MessageView
 		{
 		}
 
-		#region IDownloadCallback implementation
+		#region IInternetProtocol implementation
 
-		void IDownloadCallback.Start(string szUrl, IItemBinder pSink, IntPtr pOIBindInfo, int grfPI, IntPtr dwReserved)
+		void IInternetProtocol.Start(string szUrl, IInternetProtocolSink pSink, IntPtr pOIBindInfo, int grfPI, IntPtr dwReserved)
 		{
 			sinkGen = pSink;
 			
@@ -92,21 +92,21 @@ namespace ixletor.MessageView
 			}
 
 			contentLengthGen = (dataStreamGen.CanSeek)? dataStreamGen.Length : 0;
-			sinkGen.SetRange(HostFlags.Option8 | HostFlags.Option16, 0, 0);
+			sinkGen.ReportData(BSCF.DataFullyAvailable | BSCF.AvailableDataSizeUnknown, 0, 0);
 		}
 
-		void IDownloadCallback.GetProgress(ref int pProtocolData)
+		void IInternetProtocol.Continue(ref int pProtocolData)
 		{
 			/* This never occurs. */
 			Marshal.ThrowExceptionForHR(-2147467263);
 		}
 
-		void IDownloadCallback.OnProgress(int hrReason, int dwOptions)
+		void IInternetProtocol.Abort(int hrReason, int dwOptions)
 		{
-			if (sinkGen != null) sinkGen.SetLabel(hrReason, 0, null);				
+			if (sinkGen != null) sinkGen.ReportResult(hrReason, 0, null);				
 		}
 
-		void IDownloadCallback.OnStateChanged(int dwOptions)
+		void IInternetProtocol.Terminate(int dwOptions)
 		{
 			if (sinkGen != null) 
 			{
@@ -118,36 +118,36 @@ namespace ixletor.MessageView
 			dataStreamGen = null;			
 		}
 
-		void IDownloadCallback.Begin()
+		void IInternetProtocol.Suspend()
 		{
 			Marshal.ThrowExceptionForHR(-2147467263);
 		}
 		
-		void IDownloadCallback.Finish()
+		void IInternetProtocol.Resume()
 		{
 			Marshal.ThrowExceptionForHR(-2147467263);
 		}
 		
-		void IDownloadCallback.ReadLong(long dlibMove, int dwOrigin, out long plibNewPosition)
+		void IInternetProtocol.Seek(long dlibMove, int dwOrigin, out long plibNewPosition)
 		{
 			plibNewPosition = 0;
 			Marshal.ThrowExceptionForHR(-2147467259);
 		}
 		
-		void IDownloadCallback.Abort(int dwOptions)
+		void IInternetProtocol.LockRequest(int dwOptions)
 		{			
 		}
 		
-		void IDownloadCallback.Cancel()
+		void IInternetProtocol.UnlockRequest()
 		{
 		}
 		
-		int IDownloadCallback.Read(IntPtr pv, int cb, out int pcbRead)
+		int IInternetProtocol.Read(IntPtr pv, int cb, out int pcbRead)
 		{
 			if (beginProtocolStartGen == false)
 			{
-				sinkGen.SetName(HostKeyCode.Enter, mimeTypeGen);
-				sinkGen.SetName(HostKeyCode.Ime, mimeTypeGen);
+				sinkGen.ReportProgress(BINDSTATUS.MimeTypeAvailable, mimeTypeGen);
+				sinkGen.ReportProgress(BINDSTATUS.VerifiedMimeTypeAvailable, mimeTypeGen);
 				beginProtocolStartGen = true;
 			}
 			
@@ -161,11 +161,11 @@ namespace ixletor.MessageView
 			{				
 				if (pcbRead == cb)
 				{
-					sinkGen.SetRange(HostFlags.Option2 | HostFlags.Option16, (uint)totalBytesBufferPopulatedGen, 0);					
+					sinkGen.ReportData(BSCF.IntermediateDataNotification | BSCF.AvailableDataSizeUnknown, (uint)totalBytesBufferPopulatedGen, 0);					
 				}
 				else
 				{
-					sinkGen.SetRange(HostFlags.Option4 | HostFlags.Option16, (uint)contentLengthGen, 0);
+					sinkGen.ReportData(BSCF.LastDataNotification | BSCF.AvailableDataSizeUnknown, (uint)contentLengthGen, 0);
 				}
 				Marshal.Copy(readBuffer, 0, pv, pcbRead);
 				return 0; //S_OK
@@ -174,7 +174,7 @@ namespace ixletor.MessageView
 			{
 				if (downloadFinishedGen != true)
 				{
-					sinkGen.SetLabel(0, 0, null);
+					sinkGen.ReportResult(0, 0, null);
 					downloadFinishedGen = true;
 				}
 				return 1; //S_FALSE
@@ -187,12 +187,12 @@ namespace ixletor.MessageView
 		public static ProtocolFactory Factory = new ProtocolFactory();
 	}
 
-	internal class ProtocolFactory : IInstanceFactory
+	internal class ProtocolFactory : IClassFactory
 	{
 		[DllImport("urlmon.dll", EntryPoint = "CoInternetGetSession", PreserveSig = false)]
-		public static extern void CoInternetGetSession(uint dwSessionMode, out IAsyncMessageLoader ppIInternetSession, uint dwReserved);
+		public static extern void CoInternetGetSession(uint dwSessionMode, out IInternetSession ppIInternetSession, uint dwReserved);
 
-		void IInstanceFactory.Create(IntPtr pUnkOuter, ref Guid riid, out IntPtr ppvObject)
+		void IClassFactory.CreateInstance(IntPtr pUnkOuter, ref Guid riid, out IntPtr ppvObject)
 		{
 			if (handlerUnknown == IntPtr.Zero)
 			{
@@ -207,7 +207,7 @@ namespace ixletor.MessageView
 			handlerUnknown = IntPtr.Zero;
 		}
 
-		void IInstanceFactory.LockServer([MarshalAs(UnmanagedType.Bool)] bool fLock)
+		void IClassFactory.LockServer([MarshalAs(UnmanagedType.Bool)] bool fLock)
 		{
 		}
 

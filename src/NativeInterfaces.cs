@@ -11,10 +11,10 @@ namespace ixletor.MessageView
 	/// must not be changed.
 	/// </summary>
 	[ComImport(),InterfaceType(ComInterfaceType.InterfaceIsIUnknown),Guid("00000112-0000-0000-C000-000000000046")]
-	internal interface IEmbeddedObject
+	internal interface IOleObject
 	{
-		void SetClientSite(IClientSite pClientSite);
-		void GetClientSite(ref IClientSite ppClientSite);
+		void SetClientSite(IOleClientSite pClientSite);
+		void GetClientSite(ref IOleClientSite ppClientSite);
 		void SetHostNames(object szContainerApp,object szContainerObj);
 		void Close(uint dwSaveOption);
 		void SetMoniker(uint dwWhichMoniker,object pmk);
@@ -40,18 +40,18 @@ namespace ixletor.MessageView
 	/// Used for Exec calls on the command target that the context menu receives.
 	/// </summary>
 	[ComImport(),InterfaceType(ComInterfaceType.InterfaceIsIUnknown),Guid("B722BCCB-4E68-101B-A2BC-00AA00404770")]
-	internal interface IWebCommandTarget
+	internal interface IOleCommandTarget
 	{
-		void QueryStatus(ref Guid pguidCmdGroup,uint cCmds,[MarshalAs(UnmanagedType.LPArray,SizeParamIndex=1)] ByteRange prgCmds,ref CommandInfo pCmdText);
+		void QueryStatus(ref Guid pguidCmdGroup,uint cCmds,[MarshalAs(UnmanagedType.LPArray,SizeParamIndex=1)] OLECMD prgCmds,ref OLECMDTEXT pCmdText);
 		void Exec(ref Guid pguidCmdGroup,long nCmdID,long nCmdexecopt,ref object pvaIn,ref object pvaOut);
 	}
 	
-	internal struct CommandInfo
+	internal struct OLECMDTEXT
 	{
 		public uint Flags;
-		public uint Count;
-		public uint Key;
-		public char Symbol;
+		public uint Actual;
+		public uint BufferSize;
+		public char Text;
 	}
 	
 	/// <summary>
@@ -59,18 +59,18 @@ namespace ixletor.MessageView
 	/// the others signal results by throwing COMException.
 	/// </summary>
 	[ComImport(),InterfaceType(ComInterfaceType.InterfaceIsIUnknown),Guid("BD3F23C0-D43E-11CF-893B-00AA00BDCE1A")]
-	internal interface IDocHostUiHandler
+	internal interface IDocHostUIHandler
 	{
-		void ShowContextMenu(uint dwID,ref ScreenPoint ppt,[MarshalAs(UnmanagedType.IUnknown)] object pcmdtReserved,[MarshalAs(UnmanagedType.IDispatch)] object pdispReserved);
-		void GetHostInfo(ref ItemDescriptor pInfo);
-		void ShowUi(uint dwID,ref object pActiveObject,ref object pCommandTarget,ref object pFrame,ref object pDoc);
+		void ShowContextMenu(uint dwID,ref POINT ppt,[MarshalAs(UnmanagedType.IUnknown)] object pcmdtReserved,[MarshalAs(UnmanagedType.IDispatch)] object pdispReserved);
+		void GetHostInfo(ref DOCHOSTUIINFO pInfo);
+		void ShowUI(uint dwID,ref object pActiveObject,ref object pCommandTarget,ref object pFrame,ref object pDoc);
 		void SaveObject();
 		void ShowObject();
 		void EnableModeless(int fEnable);
 		void OnDocWindowActivate(int fActivate);
 		void OnFrameWindowActivate(int fActivate);
-		void ResizeBorder(ref BorderRect prcBorder,int pUIWindow,int fRameWindow);
-		[PreserveSig()] uint TranslateAccelerator(ref WindowMessage lpMsg,ref Guid pguidCmdGroup,uint nCmdID);
+		void ResizeBorder(ref RECT prcBorder,int pUIWindow,int fRameWindow);
+		[PreserveSig()] uint TranslateAccelerator(ref MSG lpMsg,ref Guid pguidCmdGroup,uint nCmdID);
 		void GetOptionKeyPath([MarshalAs(UnmanagedType.BStr)] ref string pchKey,uint dw);
 		object GetContainer(ref object pDropTarget);
 		object RequestNewObjectLayout();
@@ -79,21 +79,21 @@ namespace ixletor.MessageView
 	}
 	
 	[Flags]
-	internal enum HostFlags:int
+	internal enum BSCF:int
 	{
-		Option2=2,
-		Option4=4,
-		Option8=8,
-		Option16=16
+		IntermediateDataNotification=2,
+		LastDataNotification=4,
+		DataFullyAvailable=8,
+		AvailableDataSizeUnknown=16
 	}
 	
-	internal enum HostKeyCode:int
+	internal enum BINDSTATUS:int
 	{
-		Enter=13,
-		Ime=22
+		MimeTypeAvailable=13,
+		VerifiedMimeTypeAvailable=22
 	}
 	
-	internal struct BorderRect
+	internal struct RECT
 	{
 		public int Left;
 		public int Top;
@@ -101,27 +101,27 @@ namespace ixletor.MessageView
 		public int Bottom;
 	}
 	
-	internal struct ScreenPoint
+	internal struct POINT
 	{
 		public int X;
 		public int Y;
 	}
 	
-	internal struct WindowMessage
+	internal struct MSG
 	{
 		public IntPtr Handle;
 		public uint Message;
 		public uint WParam;
 		public int LParam;
 		public uint Time;
-		public ScreenPoint Point;
+		public POINT Point;
 	}
 	
 	/// <summary>
 	/// Method order must match the vtable of the client-site interface, whose GUID is given above.
 	/// </summary>
 	[ComImport(),InterfaceType(ComInterfaceType.InterfaceIsIUnknown),Guid("00000118-0000-0000-C000-000000000046")]
-	internal interface IClientSite
+	internal interface IOleClientSite
 	{
 		void SaveObject();
 		void GetMoniker(uint dwAssign,uint dwWhichMoniker,ref object ppmk);
@@ -135,9 +135,9 @@ namespace ixletor.MessageView
 	/// Lets the host take over the browser's message boxes and help.
 	/// </summary>
 	[ComImport(),InterfaceType(ComInterfaceType.InterfaceIsIUnknown),Guid("C4D244B0-D43E-11CF-893B-00AA00BDCE1A")]
-	internal interface IHostShowUi
+	internal interface IDocHostShowUI
 	{
-		void ShowHostMessage([In()] ref object hwnd, [MarshalAs(UnmanagedType.LPWStr)] string lpstrText, [MarshalAs(UnmanagedType.LPWStr)] string lpstrCaption, uint dwType, [MarshalAs(UnmanagedType.LPWStr)] string lpstrHelpFile, uint dwHelpContext, out int plResult);
-		void ShowHostHelp([In()] ref object hwnd, [MarshalAs(UnmanagedType.LPWStr)] string pszHelpFile, uint uCommand, uint dwData,ScreenPoint ptMouse, [MarshalAs(UnmanagedType.IDispatch)] object pDispatchObjectHit);
+		void ShowMessage([In()] ref object hwnd, [MarshalAs(UnmanagedType.LPWStr)] string lpstrText, [MarshalAs(UnmanagedType.LPWStr)] string lpstrCaption, uint dwType, [MarshalAs(UnmanagedType.LPWStr)] string lpstrHelpFile, uint dwHelpContext, out int plResult);
+		void ShowHelp([In()] ref object hwnd, [MarshalAs(UnmanagedType.LPWStr)] string pszHelpFile, uint uCommand, uint dwData,POINT ptMouse, [MarshalAs(UnmanagedType.IDispatch)] object pDispatchObjectHit);
 	}
 }

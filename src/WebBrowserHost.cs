@@ -15,12 +15,12 @@ namespace ixletor.MessageView
 		/// <summary>
 		/// Events published by the control
 		/// </summary>
-		public event EventHandler Loaded;
-		public event EventHandler NewWindowRequested;
+		public event EventHandler DownloadBegin;
+		public event EventHandler NavigateError;
 		public event EventHandler Closing;
 
 		// the browser inside the control
-		private IMessageViewer browser;
+		private IWebBrowser2 browser;
 
 		// the view we report to
 		private MessageView view;
@@ -43,7 +43,7 @@ namespace ixletor.MessageView
 			// The view becomes the client site of the browser control, and its focus handlers get
 			// the host's focus events.
 			this.view = mv;
-			((IEmbeddedObject)GetOcx()).SetClientSite((IClientSite)mv);
+			((IOleObject)GetOcx()).SetClientSite((IOleClientSite)mv);
 			this.GotFocus +=new EventHandler(view.ForwardGotFocus);
 			this.Leave += new EventHandler(view.ForwardLeave);
 			this.LostFocus +=new EventHandler(view.ForwardLostFocus);
@@ -69,7 +69,7 @@ namespace ixletor.MessageView
 			if(browser == null)
 				throw new InvalidActiveXStateException("Refresh", ActiveXInvokeKind.MethodInvoke);
 
-			browser.Close();
+			browser.Refresh();
 			base.Refresh ();
 		}
 
@@ -81,7 +81,7 @@ namespace ixletor.MessageView
 			// A failed cast leaves browser null, and Navigate and Refresh then throw.
 			try 
 			{
-				browser = (IMessageViewer)GetOcx(); //cast the inner object to the right interface
+				browser = (IWebBrowser2)GetOcx(); //cast the inner object to the right interface
 			} 
 			catch {}
 		}
@@ -95,7 +95,7 @@ namespace ixletor.MessageView
 			try 
 			{
 				// create an events class
-				conn = new ConnectionPointCookie(browser, new WebBrowserEventSink(this), typeof(IEditorCommands));
+				conn = new ConnectionPointCookie(browser, new WebBrowserEventSink(this), typeof(DWebBrowserEvents2));
 			} 
 			catch {}
 		}
@@ -115,10 +115,10 @@ namespace ixletor.MessageView
 		/// <summary>
 		/// Published event
 		/// </summary>
-		public void RaiseLoaded()
+		public void RaiseDownloadBegin()
 		{
-			if(this.Loaded != null)
-				this.Loaded(this, null);
+			if(this.DownloadBegin != null)
+				this.DownloadBegin(this, null);
 		}
 
 		/// <summary>
@@ -133,17 +133,17 @@ namespace ixletor.MessageView
 		/// <summary>
 		/// Published event
 		/// </summary>
-		public void RaiseNewWindowRequested()
+		public void RaiseNavigateError()
 		{
-			if(this.NewWindowRequested != null)
-				this.NewWindowRequested(this, null);
+			if(this.NavigateError != null)
+				this.NavigateError(this, null);
 		}
 	}
 
 	/// <summary>
 	/// Receives the browser events and forwards the relevant ones to the host
 	/// </summary>
-	internal class WebBrowserEventSink : IEditorCommands
+	internal class WebBrowserEventSink : DWebBrowserEvents2
 	{
 		private WebBrowserHost host;
 		/// <summary>
@@ -156,28 +156,24 @@ namespace ixletor.MessageView
 			this.host = host;
 		}
 
-		public virtual void OnNewWindow(Object pDisp, ref Object URL, ref Object Flags, ref Object TargetFrameName, ref bool Cancel)
+		public virtual void NavigateError(Object pDisp, ref Object URL, ref Object Frame, ref Object StatusCode, ref bool Cancel)
 		{
-			this.host.RaiseNewWindowRequested();
-			// Every new-window request is cancelled once the host has been told about it.
+			this.host.RaiseNavigateError();
+			// Every navigation error is cancelled once the host has been told about it.
 			Cancel = true;
 		}
 
-		public virtual void OnClosing()
+		public virtual void OnQuit()
 		{
 			this.host.RaiseClosing();
 		}
-		void IEditorCommands.Quit()
+
+		public virtual void DownloadBegin()
 		{
-			this.OnClosing();
+			this.host.RaiseDownloadBegin();
 		}
 
-		public virtual void Save()
-		{
-			this.host.RaiseLoaded();
-		}
-
-		public virtual void Invoke(Object pDisp, ref Object URL, ref Object Flags, ref Object TargetFrameName, ref Object PostData, ref Object Headers, ref bool Cancel)
+		public virtual void BeforeNavigate2(Object pDisp, ref Object URL, ref Object Flags, ref Object TargetFrameName, ref Object PostData, ref Object Headers, ref bool Cancel)
 		{
 			if(!this.host.InterceptLinks)
 				return;
@@ -197,135 +193,99 @@ namespace ixletor.MessageView
 			catch {}
 		}
 
-		public virtual void Delete(String text)
-		{
-		}
-		/// <summary>
-		/// The interface method is mapped onto a differently named virtual method; the names do not
-		/// match across this class.
-		/// </summary>
-		void IEditorCommands.Insert(String text) 
-		{
-			this.Delete(text);
-		}
-
-		public virtual void MoveCursor(int first, int second)
+		public virtual void StatusTextChange(String text)
 		{
 		}
 
-		public virtual void SetFlag(int command, bool enable)
+		public virtual void ProgressChange(int first, int second)
 		{
 		}
 
-		public virtual void Rename(String text)
+		public virtual void CommandStateChange(int command, bool enable)
 		{
 		}
 
-		public virtual void Insert(String text)
-		{
-		}
-		void IEditorCommands.Delete(String text) 
-		{
-			this.Insert(text);
-		}
-
-		public virtual void Apply(ref Object value, ref bool cancel)
+		public virtual void TitleChange(String text)
 		{
 		}
 
-		public virtual void OnPropertyChanged(Object pDisp, ref Object URL)
+		public virtual void PropertyChange(String text)
 		{
 		}
 
-		public virtual void Open([MarshalAs(UnmanagedType.IDispatch)] Object pDisp, [In] ref Object URL)
+		public virtual void NewWindow2(ref Object value, ref bool cancel)
 		{
 		}
 
-		public virtual void SetReadOnly(bool value)
-		{
-		}
-		void IEditorCommands.SetModified(bool value) 
-		{
-			this.SetReadOnly(value);
-		}
-
-		public virtual void OnRootVisibilityChanged(bool value)
-		{
-		}
-		void IEditorCommands.SetRootVisible(bool value) 
-		{
-			this.OnRootVisibilityChanged(value);
-		}
-
-		public virtual void OnDialogVisibleChanged(bool value)
-		{
-		}
-		void IEditorCommands.SetReadOnly(bool value) 
-		{
-			this.OnDialogVisibleChanged(value);
-		}
-
-		public virtual void OnDirectionChanged(bool value)
-		{
-		}
-		void IEditorCommands.SetDirection(bool value) 
-		{
-			this.OnDirectionChanged(value);
-		}
-
-		public virtual void SetHidden(bool value)
+		public virtual void NavigateComplete2(Object pDisp, ref Object URL)
 		{
 		}
 
-		public virtual void SetDepth(int value)
-		{
-		}
-		void IEditorCommands.SetMode(int value) 
-		{
-			this.SetDepth(value);
-		}
-
-		public virtual void SetLevel(int value)
+		public virtual void DocumentComplete([MarshalAs(UnmanagedType.IDispatch)] Object pDisp, [In] ref Object URL)
 		{
 		}
 
-		public virtual void SetOrder(int value)
+		public virtual void OnVisible(bool value)
 		{
 		}
 
-		public virtual void SetMode(int value)
-		{
-		}
-		void IEditorCommands.SetDepth(int value) 
-		{
-			this.SetMode(value);
-		}
-
-		public virtual void TryChange(bool value, ref bool cancel)
+		public virtual void OnToolBar(bool value)
 		{
 		}
 
-		public virtual void Swap(ref int first, ref int second)
+		public virtual void OnMenuBar(bool value)
 		{
 		}
 
-		public virtual void SetTone(int value)
+		public virtual void OnStatusBar(bool value)
 		{
 		}
 
-		void IEditorCommands.Confirm(ref bool value)
+		public virtual void OnTheaterMode(bool value)
 		{
 		}
 
-		public virtual void Select(Object value)
+		public virtual void WindowSetLeft(int value)
 		{
 		}
 
-		public virtual void Unselect(Object value)
+		public virtual void WindowSetTop(int value)
 		{
 		}
 
-		public virtual void Connect(Object value, ref Object first, ref Object second)
+		public virtual void WindowSetWidth(int value)
+		{
+		}
+
+		public virtual void WindowSetHeight(int value)
+		{
+		}
+
+		public virtual void WindowClosing(bool value, ref bool cancel)
+		{
+		}
+
+		public virtual void ClientToHostWindow(ref int first, ref int second)
+		{
+		}
+
+		public virtual void SetSecureLockIcon(int value)
+		{
+		}
+
+		void DWebBrowserEvents2.FileDownload(ref bool value)
+		{
+		}
+
+		public virtual void PrintTemplateInstantiation(Object value)
+		{
+		}
+
+		public virtual void PrintTemplateTeardown(Object value)
+		{
+		}
+
+		public virtual void UpdatePageStatus(Object value, ref Object first, ref Object second)
 		{
 		}
 
@@ -345,7 +305,7 @@ namespace ixletor.MessageView
 		{
 		}
 
-		void IEditorCommands.Toggle(ref bool value)
+		void DWebBrowserEvents2.Toggle(ref bool value)
 		{
 		}
 	}

@@ -19,25 +19,25 @@ namespace ixletor.MessageView.Tests
         /// <summary>
         /// The browser's side of a download: records the MIME type the handler reports.
         /// </summary>
-        private class TestSink : IItemBinder
+        private class TestSink : IInternetProtocolSink
         {
             public string MimeType;
 
-            public void GetId(ref int id) {}
+            public void Switch(ref int protocolData) {}
 
-            public void SetName(HostKeyCode code, string name)
+            public void ReportProgress(BINDSTATUS status, string statusText)
             {
-                MimeType = name;
+                MimeType = statusText;
             }
 
-            public void SetRange(HostFlags flags, uint start, uint end) {}
+            public void ReportData(BSCF flags, uint progress, uint progressMax) {}
 
-            public void SetLabel(int kind, uint index, string label) {}
+            public void ReportResult(int result, uint error, string resultText) {}
         }
 
         private static byte[] Download(string url, out string mimeType)
         {
-            IDownloadCallback handler = new MessageProtocolHandler();
+            IInternetProtocol handler = new MessageProtocolHandler();
             TestSink sink = new TestSink();
             handler.Start(url, sink, IntPtr.Zero, 0, IntPtr.Zero);
             MemoryStream data = new MemoryStream();

@@ -173,9 +173,9 @@ namespace ixletor.MessageView
 			this.contextMenu1=new ContextMenu();
 			// The numbers given to each item are passed to Exec as command IDs when the item is
 			// clicked.
-			this.copyToolStripMenuItem=new IndexedMenuItem(15);
-			this.printToolStripMenuItem=new IndexedMenuItem(27);
-			this.selectAllToolStripMenuItem=new IndexedMenuItem(31);
+			this.copyToolStripMenuItem=new IndexedMenuItem(ComConstants.CommandCopy);
+			this.printToolStripMenuItem=new IndexedMenuItem(ComConstants.CommandPrint);
+			this.selectAllToolStripMenuItem=new IndexedMenuItem(ComConstants.CommandSelectAll);
 			((System.ComponentModel.ISupportInitialize)(this.browser)).BeginInit();
 			this.SuspendLayout();
 			this.browser.Dock=DockStyle.Fill;
@@ -343,15 +343,15 @@ namespace ixletor.MessageView
 				this.RaiseCurrentMessageChanged();
 				if (this.displayMode==ixletor.MessageView.DisplayMode.Html)
 				{
-					this.displayPart=this.currentMessage.GetDisplayPart(MimeUtil.CreateInstance());
+					this.displayPart=this.currentMessage.GetDisplayPart(MimeUtil.CreateHtmlOrPlainSelector());
 				}
 				else
 				{
-					this.displayPart=this.currentMessage.GetDisplayPart(MimeUtil.DefaultSettings);
+					this.displayPart=this.currentMessage.GetDisplayPart(MimeUtil.PlainTextSelector);
 				}
 				// The browser loads the part through the registered "cid" protocol, using the
 				// part's ContentID as its address.
-				this.browser.Navigate("cid:"+this.displayPart.ContentID,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock);
+				this.browser.Navigate("cid:"+this.displayPart.ContentID,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument);
 			}
 			catch (System.Exception ex)
 			{
@@ -379,7 +379,7 @@ namespace ixletor.MessageView
 					this.messageLoader.Stop();
 				}
 				if (this.licenseUsageMode==LicenseUsageMode.Runtime) {
-					this.browser.Navigate("about:blank",ref MimeUtil.SyncLock,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock);
+					this.browser.Navigate("about:blank",ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument);
 				}
 			}
 			catch {}
@@ -396,7 +396,7 @@ namespace ixletor.MessageView
 			try
 			{
 				ErrorLogger.Add(csWrap);
-				this.browser.Navigate("cid:show-exception:"+csWrap.ReferenceString,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock);
+				this.browser.Navigate("cid:show-exception:"+csWrap.ReferenceString,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument);
 			}
 			catch {}
 		}
@@ -607,7 +607,7 @@ namespace ixletor.MessageView
 				IndexedMenuItem item=(IndexedMenuItem)sender;
 				// Sends the command to the command target saved when the context menu was last
 				// shown; before that it is null, and the click is quietly ignored.
-				this.commandTarget.Exec(ref ErrorCodes.InterfaceId,item.AttachmentIndex,0L,ref MimeUtil.SyncLock,ref MimeUtil.SyncLock);
+				this.commandTarget.Exec(ref ComConstants.MshtmlCommandGroup,item.AttachmentIndex,0L,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument);
 			}
 			catch {}
 		}
@@ -759,10 +759,10 @@ namespace ixletor.MessageView
 		}
 
 		/// <summary>
-		/// Dispatch ID -5512 is the ambient download-control property, so the browser reads the
-		/// DownloadControlSet flags through it.
+		/// The ambient download-control property, through which the browser reads the
+		/// DownloadControlSet flags.
 		/// </summary>
-		[DispId(-5512)]
+		[DispId(ComConstants.AmbientDownloadControl)]
 		public int AmbientDlControl()
 		{
 			return (int)this.DownloadControlSet.GetFlags();

@@ -13,15 +13,15 @@ namespace ixletor.MessageView
 	/// </summary>	
 	internal class MessageProtocolHandler : IInternetProtocol
 	{
-		Stream dataStreamGen = null;
-		string commandGen = null;
-		string mimeTypeGen = null;
-		MimeMessageRFC822 messageGen			= null;
-		IInternetProtocolSink sinkGen						= null;
-		long totalBytesBufferPopulatedGen		= 0;
-		long contentLengthGen					= 0;
-		bool downloadFinishedGen				= false;
-		bool beginProtocolStartGen				= false;
+		Stream dataStream					= null;
+		string command						= null;
+		string mimeType						= null;
+		MimeMessageRFC822 message			= null;
+		IInternetProtocolSink sink			= null;
+		long totalBytesRead					= 0;
+		long contentLength					= 0;
+		bool downloadFinished				= false;
+		bool mimeTypeReported				= false;
 		byte[] readBuffer						= new byte[4096];
 
 		public MessageProtocolHandler()
@@ -32,7 +32,7 @@ namespace ixletor.MessageView
 
 		void IInternetProtocol.Start(string szUrl, IInternetProtocolSink pSink, IntPtr pOIBindInfo, int grfPI, IntPtr dwReserved)
 		{
-			sinkGen = pSink;
+			sink = pSink;
 			
 			MimePart part = null;
 			bool handled = false;
@@ -43,34 +43,34 @@ namespace ixletor.MessageView
 			 */
 			if (szUrl.Length > 18 && szUrl[18] == ':')
 			{
-				commandGen = szUrl.Substring(4, 14);
+				command = szUrl.Substring(4, 14);
 				handled = true;
 
-				switch(commandGen)
+				switch(command)
 				{
 					case "load-mviewimag":
 						ImageStream image = (ImageStream)MessageView.loadController[szUrl.Substring(19)];
 						image.ResetForReading();
-						dataStreamGen = image;
-						mimeTypeGen = image.ContentType;
+						dataStream = image;
+						mimeType = image.ContentType;
 						break;
 					case "show-exception":
-						dataStreamGen = new ErrorPageStream((MessageViewException)MessageView.ErrorLogger[szUrl.Substring(19)]);
-						mimeTypeGen = "text/html";								
+						dataStream = new ErrorPageStream((MessageViewException)MessageView.ErrorLogger[szUrl.Substring(19)]);
+						mimeType = "text/html";								
 						break;
 					case "send-exception":
 						MessageViewException ex = (MessageViewException)MessageView.ErrorLogger[szUrl.Substring(19)];
 						
 						if (ex == null || MessageViewException.TrySend(ex))
-							dataStreamGen = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources.SendSuccess.html");
+							dataStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources.SendSuccess.html");
 						else
-							dataStreamGen = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources.SendError.html");
-						mimeTypeGen = "text/html";
+							dataStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources.SendError.html");
+						mimeType = "text/html";
 						break;							
 					case "load-mresource":
 						string[] parts = szUrl.Split(':');	
-						dataStreamGen = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources." + parts[3]);
-						mimeTypeGen = parts[2];
+						dataStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources." + parts[3]);
+						mimeType = parts[2];
 						break;
 					default:
 						handled = false;
@@ -82,56 +82,56 @@ namespace ixletor.MessageView
 			{
 				// This is a MIME part request.
 				string key = szUrl.Substring(4).Trim();
-				if ((messageGen = (MimeMessageRFC822)MessageView.MessageTracker[key]) == null ||
-					(part = messageGen[key]) == null)
+				if ((message = (MimeMessageRFC822)MessageView.MessageTracker[key]) == null ||
+					(part = message[key]) == null)
 					/* Something has gone very wrong. */							
-					Marshal.ThrowExceptionForHR(-2146697210);
+					Marshal.ThrowExceptionForHR(ComConstants.ErrorObjectNotFound);
 				
-				dataStreamGen = part.GetStream();
-				mimeTypeGen = part.ContentType.Value;
+				dataStream = part.GetStream();
+				mimeType = part.ContentType.Value;
 			}
 
-			contentLengthGen = (dataStreamGen.CanSeek)? dataStreamGen.Length : 0;
-			sinkGen.ReportData(BSCF.DataFullyAvailable | BSCF.AvailableDataSizeUnknown, 0, 0);
+			contentLength = (dataStream.CanSeek)? dataStream.Length : 0;
+			sink.ReportData(BSCF.DataFullyAvailable | BSCF.AvailableDataSizeUnknown, 0, 0);
 		}
 
 		void IInternetProtocol.Continue(ref int pProtocolData)
 		{
 			/* This never occurs. */
-			Marshal.ThrowExceptionForHR(-2147467263);
+			Marshal.ThrowExceptionForHR(ComConstants.ErrorNotImplemented);
 		}
 
 		void IInternetProtocol.Abort(int hrReason, int dwOptions)
 		{
-			if (sinkGen != null) sinkGen.ReportResult(hrReason, 0, null);				
+			if (sink != null) sink.ReportResult(hrReason, 0, null);				
 		}
 
 		void IInternetProtocol.Terminate(int dwOptions)
 		{
-			if (sinkGen != null) 
+			if (sink != null) 
 			{
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(sinkGen);
-				sinkGen = null;
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(sink);
+				sink = null;
 			}
 			
-			if (dataStreamGen != null) dataStreamGen.Close();
-			dataStreamGen = null;			
+			if (dataStream != null) dataStream.Close();
+			dataStream = null;			
 		}
 
 		void IInternetProtocol.Suspend()
 		{
-			Marshal.ThrowExceptionForHR(-2147467263);
+			Marshal.ThrowExceptionForHR(ComConstants.ErrorNotImplemented);
 		}
 		
 		void IInternetProtocol.Resume()
 		{
-			Marshal.ThrowExceptionForHR(-2147467263);
+			Marshal.ThrowExceptionForHR(ComConstants.ErrorNotImplemented);
 		}
 		
 		void IInternetProtocol.Seek(long dlibMove, int dwOrigin, out long plibNewPosition)
 		{
 			plibNewPosition = 0;
-			Marshal.ThrowExceptionForHR(-2147467259);
+			Marshal.ThrowExceptionForHR(ComConstants.ErrorFail);
 		}
 		
 		void IInternetProtocol.LockRequest(int dwOptions)
@@ -144,38 +144,38 @@ namespace ixletor.MessageView
 		
 		int IInternetProtocol.Read(IntPtr pv, int cb, out int pcbRead)
 		{
-			if (beginProtocolStartGen == false)
+			if (mimeTypeReported == false)
 			{
-				sinkGen.ReportProgress(BINDSTATUS.MimeTypeAvailable, mimeTypeGen);
-				sinkGen.ReportProgress(BINDSTATUS.VerifiedMimeTypeAvailable, mimeTypeGen);
-				beginProtocolStartGen = true;
+				sink.ReportProgress(BINDSTATUS.MimeTypeAvailable, mimeType);
+				sink.ReportProgress(BINDSTATUS.VerifiedMimeTypeAvailable, mimeType);
+				mimeTypeReported = true;
 			}
 			
 			if (cb > readBuffer.Length) 
 			{
 				readBuffer = new byte[cb];
 			}
-			totalBytesBufferPopulatedGen+=	pcbRead = dataStreamGen.Read(readBuffer, 0, cb);				
+			totalBytesRead+=	pcbRead = dataStream.Read(readBuffer, 0, cb);				
 			
 			if (pcbRead > 0)
 			{				
 				if (pcbRead == cb)
 				{
-					sinkGen.ReportData(BSCF.IntermediateDataNotification | BSCF.AvailableDataSizeUnknown, (uint)totalBytesBufferPopulatedGen, 0);					
+					sink.ReportData(BSCF.IntermediateDataNotification | BSCF.AvailableDataSizeUnknown, (uint)totalBytesRead, 0);					
 				}
 				else
 				{
-					sinkGen.ReportData(BSCF.LastDataNotification | BSCF.AvailableDataSizeUnknown, (uint)contentLengthGen, 0);
+					sink.ReportData(BSCF.LastDataNotification | BSCF.AvailableDataSizeUnknown, (uint)contentLength, 0);
 				}
 				Marshal.Copy(readBuffer, 0, pv, pcbRead);
 				return 0; //S_OK
 			} 
 			else
 			{
-				if (downloadFinishedGen != true)
+				if (downloadFinished != true)
 				{
-					sinkGen.ReportResult(0, 0, null);
-					downloadFinishedGen = true;
+					sink.ReportResult(0, 0, null);
+					downloadFinished = true;
 				}
 				return 1; //S_FALSE
 			}

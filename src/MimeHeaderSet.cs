@@ -70,7 +70,7 @@ namespace ixletor.MessageView {
         /// conversion returns null instead of propagating.
         /// </summary>
         public object GetHeaderValue(string name) {
-            if (ObjectCaches.ControlTable == null) {
+            if (LookupTables.HeaderParsers == null) {
                 Hashtable present = new Hashtable(0x1a, 0.5f);
                 present.Add("content-id", 0);
                 present.Add("content-md5", 1);
@@ -84,8 +84,8 @@ namespace ixletor.MessageView {
                 present.Add("reply-to", 9);
                 present.Add("subject", 10);
                 present.Add("date", 11);
-                ObjectCaches.ControlTable = present;
-                if (ObjectCaches.ClassTable == null) {
+                LookupTables.HeaderParsers = present;
+                if (LookupTables.HeaderDefaults == null) {
                     Hashtable missing = new Hashtable(0x16, 0.5f);
                     missing.Add("content-id", 0);
                     missing.Add("from", 1);
@@ -97,7 +97,7 @@ namespace ixletor.MessageView {
                     missing.Add("content-transfer-encoding", 7);
                     missing.Add("subject", 8);
                     missing.Add("date", 9);
-                    ObjectCaches.ClassTable = missing;
+                    LookupTables.HeaderDefaults = missing;
                 }
             }
             try {
@@ -112,7 +112,7 @@ namespace ixletor.MessageView {
                 // consistent. A new content-id is generated once and then reused. Names with no
                 // default give null.
                 if (this.Headers[name] == null) {
-                    if (((name != null) && ((index = ObjectCaches.ClassTable[index]) != null))
+                    if (((name != null) && ((index = LookupTables.HeaderDefaults[index]) != null))
                         && (index is int)) {
                         switch (((int)index)) {
                             case 0:
@@ -142,7 +142,7 @@ namespace ixletor.MessageView {
                     }
                     return null;
                 }
-                if (((name != null) && ((index = ObjectCaches.ControlTable[index]) != null))
+                if (((name != null) && ((index = LookupTables.HeaderParsers[index]) != null))
                     && (index is int)) {
                     switch (((int)index)) {
                         case 0:

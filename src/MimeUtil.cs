@@ -11,7 +11,7 @@ namespace ixletor.MessageView {
         private MimeUtil() {
         }
 
-        public static HtmlOrPlainPartSelector CreateInstance() {
+        public static HtmlOrPlainPartSelector CreateHtmlOrPlainSelector() {
             return new HtmlOrPlainPartSelector();
         }
 
@@ -65,7 +65,7 @@ namespace ixletor.MessageView {
         /// are returned as they are, not given an extension.
         /// </summary>
         public static string ExtensionForSubType(string subType) {
-            if (ObjectCaches.ServiceTable == null) {
+            if (LookupTables.SubTypeExtensions == null) {
                 Hashtable table = new Hashtable(0x18, 0.5f);
                 table.Add("plain", 0);
                 table.Add("richtext", 1);
@@ -78,10 +78,10 @@ namespace ixletor.MessageView {
                 table.Add("mpeg", 8);
                 table.Add("quicktime", 9);
                 table.Add("rfc822", 10);
-                ObjectCaches.ServiceTable = table;
+                LookupTables.SubTypeExtensions = table;
             }
             object index = subType;
-            if (((subType != null) && ((index = ObjectCaches.ServiceTable[index]) != null))
+            if (((subType != null) && ((index = LookupTables.SubTypeExtensions[index]) != null))
             && (index is int)) {
                 switch (((int)index)) {
                     case 0: return ".txt";
@@ -278,30 +278,30 @@ namespace ixletor.MessageView {
         /// </summary>
         public static readonly Encoding DefaultEncoding = Encoding.Default.IsSingleByte && Encoding.Default.CodePage != 20127 ? Encoding.Default : Encoding.GetEncoding(28591);
 
-        public static object SyncLock = null;
-        public readonly static PlainTextPartSelector DefaultSettings = new PlainTextPartSelector();        
+        public static object NoArgument = null;
+        public readonly static PlainTextPartSelector PlainTextSelector = new PlainTextPartSelector();        
         public static string Separator = " ";
         public static Exception SharedException = new Exception();
         internal static int AttachmentCounter = 1;
     }
 
-    internal class ErrorCodes {
-        public const int ErrorBadFormat = -5512;
+    internal class ComConstants {
+        public const int AmbientDownloadControl = -5512;
         public const int ErrorNotImplemented = -2147467263;
         public const int ErrorFail = -2147467259;
         public const int ErrorPending = -2147483638;
         public const int ErrorNoInterface = -2147467262;
-        public const int ErrorDataFormat = -2146697199;
-        public const int ErrorDataMissing = -2146697210;
+        public const int ErrorUseDefaultProtocolHandler = -2146697199;
+        public const int ErrorObjectNotFound = -2146697210;
         public const int DefaultLevel = 1;
         public const int MarkerCode = 0x111;
-        public const int EscapeChar = 0x1b;
-        public const int ShortLimit = 15;
-        public const int MaxSymbol = 0x1f;
+        public const int CommandPrint = 0x1b;
+        public const int CommandCopy = 15;
+        public const int CommandSelectAll = 0x1f;
         public const int BaudRate = 0x960;
-        public static Guid InterfaceId = new Guid("de4ba900-59ca-11cf-9592-444553540000");
+        public static Guid MshtmlCommandGroup = new Guid("de4ba900-59ca-11cf-9592-444553540000");
 
-        private ErrorCodes() {
+        private ComConstants() {
         }
     }
 }

@@ -82,7 +82,7 @@ namespace ixletor.MessageView.Tests
             string mimeType;
 
             // Html mode shows the related part's start, text/html.
-            MimePart html = message.GetDisplayPart(MimeUtil.CreateInstance());
+            MimePart html = message.GetDisplayPart(MimeUtil.CreateHtmlOrPlainSelector());
             Assert.Equal("<html><body><img src=\"cid:img1\"></body></html>\r\n", DownloadText("cid:" + html.ContentID, out mimeType));
             Assert.Equal("text/html", mimeType);
             // A short content ID.
@@ -90,7 +90,7 @@ namespace ixletor.MessageView.Tests
             Assert.Equal("image/png", mimeType);
             Assert.Equal(20, image.Length);
             // Text mode shows the plain alternative.
-            MimePart plain = message.GetDisplayPart(MimeUtil.DefaultSettings);
+            MimePart plain = message.GetDisplayPart(MimeUtil.PlainTextSelector);
             Assert.Equal("A soft break, an = sign.\r\n", DownloadText("cid:" + plain.ContentID, out mimeType));
             Assert.Equal("text/plain", mimeType);
 
@@ -98,8 +98,8 @@ namespace ixletor.MessageView.Tests
             message = ParsingTests.Load("related-start.eml");
             MimeMultipart alternative = (MimeMultipart)((MimeMultipart)message.Body)[0];
             Assert.True(message.ContainsMimePart("body@store"));
-            Assert.Same(alternative[1], message.GetDisplayPart(MimeUtil.CreateInstance()));
-            Assert.Same(alternative[0], message.GetDisplayPart(MimeUtil.DefaultSettings));
+            Assert.Same(alternative[1], message.GetDisplayPart(MimeUtil.CreateHtmlOrPlainSelector()));
+            Assert.Same(alternative[0], message.GetDisplayPart(MimeUtil.PlainTextSelector));
         }
 
         [Fact]

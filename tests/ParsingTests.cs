@@ -440,7 +440,7 @@ namespace ixletor.MessageView.Tests
             Assert.Null(((MimeMultipartEncrypted)top[1]).EncryptedPart.EnclosedMimePart);
             // A signed body with no delimiter has no part to display.
             MimeMessageRFC822 empty = new MimeMessageRFC822(new MemoryStream(Encoding.ASCII.GetBytes("Content-Type: multipart/signed; boundary=\"s\"\r\n\r\nNo parts.\r\n")), new MemoryBackingStore());
-            Assert.Null(empty.GetDisplayPart(MimeUtil.CreateInstance()));
+            Assert.Null(empty.GetDisplayPart(MimeUtil.CreateHtmlOrPlainSelector()));
             Assert.Null(top[2].GetStream());
         }
 

@@ -104,9 +104,9 @@ namespace ixletor.MessageView
 	/// <summary>
 	/// The default background image, a blank placeholder shipped as the resource Blank.png.
 	/// </summary>
-	internal class ProtocolRegistration : ImageStream
+	internal class BlankImageStream : ImageStream
 	{
-		public ProtocolRegistration() : base(System.Drawing.Image.FromStream(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources.Blank.png")))
+		public BlankImageStream() : base(System.Drawing.Image.FromStream(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("ixletor.MessageView.Resources.Blank.png")))
 		{
 		}
 	}

@@ -92,7 +92,7 @@ namespace ixletor.MessageView
 	{
 		public DisposableCache() : base(2)
 		{
-			base.AddWithKey(new ProtocolRegistration(), "320C067B957A428C95671F646CCF87D9");
+			base.AddWithKey(new BlankImageStream(), "320C067B957A428C95671F646CCF87D9");
 		}
 
 		public override void Remove(object value)

@@ -50,7 +50,6 @@ namespace ixletor.MessageView
 		}
 
 		// Properties
-		[System.Runtime.CompilerServices.SpecialName]
 		public System.String GetCss()
 		{
 			// Create if needed
@@ -63,65 +62,55 @@ namespace ixletor.MessageView
 			return this.css;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public System.String GetBackgroundSource()
 		{
 			return this.backgroundSource;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void SetBackgroundSource(System.String value)
 		{
 			this.backgroundSource=value;
 			this.cssDirty=true;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public ixletor.MessageView.RepeatMode GetRepeatMode()
 		{
 			return this.repeatMode;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void SetRepeatMode(ixletor.MessageView.RepeatMode value)
 		{
 			this.repeatMode=value;
 			this.cssDirty=true;
 		}
 		
-		[System.Runtime.CompilerServices.SpecialName]
 		public System.Drawing.Font GetFont()
 		{
 			return this.font;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void SetFont(System.Drawing.Font value)
 		{
 			this.font=value;
 			this.cssDirty=true;
 		}
 		
-		[System.Runtime.CompilerServices.SpecialName]
 		public System.Drawing.Color GetTextColor()
 		{
 			return this.textColor;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void SetTextColor(System.Drawing.Color value)
 		{
 			this.textColor=value;
 			this.cssDirty=true;
 		}
 		
-		[System.Runtime.CompilerServices.SpecialName]
 		public System.Drawing.Color GetBackColor()
 		{
 			return this.backColor;
 		}
 
-		[System.Runtime.CompilerServices.SpecialName]
 		public void SetBackColor(System.Drawing.Color value)
 		{
 			this.backColor=value;

@@ -30,9 +30,9 @@ namespace ixletor.MessageView
 		private System.Windows.Forms.PictureBox pictureBox1;
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.ContextMenu contextMenu1;
-		private System.Windows.Forms.IndexedMenuItem copyToolStripMenuItem;
-		private System.Windows.Forms.IndexedMenuItem printToolStripMenuItem;
-		private System.Windows.Forms.IndexedMenuItem selectAllToolStripMenuItem;
+		private System.Windows.Forms.CommandMenuItem copyMenuItem;
+		private System.Windows.Forms.CommandMenuItem printMenuItem;
+		private System.Windows.Forms.CommandMenuItem selectAllMenuItem;
 		#endregion
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace ixletor.MessageView
 		/// </summary>
 		internal static readonly MessageCache MessageTracker=new MessageCache();
 		internal static readonly ExceptionCache ErrorLogger=new ExceptionCache();
-		internal static readonly DisposableCache loadController=new DisposableCache();
+		internal static readonly DisposableCache ImageTracker=new DisposableCache();
 
 		#region  Public Events
 
@@ -160,7 +160,7 @@ namespace ixletor.MessageView
 				}
 				if(this.style.GetBackgroundSource() != null)
 				{
-					loadController.Remove(loadController[this.style.GetBackgroundSource()]);
+					ImageTracker.Remove(ImageTracker[this.style.GetBackgroundSource()]);
 				}
 			}
 			base.Dispose( disposing );
@@ -173,9 +173,9 @@ namespace ixletor.MessageView
 			this.contextMenu1=new ContextMenu();
 			// The numbers given to each item are passed to Exec as command IDs when the item is
 			// clicked.
-			this.copyToolStripMenuItem=new IndexedMenuItem(ComConstants.CommandCopy);
-			this.printToolStripMenuItem=new IndexedMenuItem(ComConstants.CommandPrint);
-			this.selectAllToolStripMenuItem=new IndexedMenuItem(ComConstants.CommandSelectAll);
+			this.copyMenuItem=new CommandMenuItem(ComConstants.CommandCopy);
+			this.printMenuItem=new CommandMenuItem(ComConstants.CommandPrint);
+			this.selectAllMenuItem=new CommandMenuItem(ComConstants.CommandSelectAll);
 			((System.ComponentModel.ISupportInitialize)(this.browser)).BeginInit();
 			this.SuspendLayout();
 			this.browser.Dock=DockStyle.Fill;
@@ -186,17 +186,17 @@ namespace ixletor.MessageView
 			this.browser.TabIndex=0;
 			// A navigation error clears the view.
 			this.browser.NavigateError+=new EventHandler(this.OnNavigateError);
-			this.contextMenu1.MenuItems.AddRange(new MenuItem[] {this.copyToolStripMenuItem,this.printToolStripMenuItem,this.selectAllToolStripMenuItem});
-			this.copyToolStripMenuItem.Index=0;
-			this.copyToolStripMenuItem.Shortcut=Shortcut.CtrlC;
-			this.copyToolStripMenuItem.Text="Copy";
-			this.copyToolStripMenuItem.Click+=new EventHandler(this.OnMenuItemClick);
-			this.printToolStripMenuItem.Index=1;
-			this.printToolStripMenuItem.Text="Print";
-			this.printToolStripMenuItem.Click+=new EventHandler(this.OnMenuItemClick);
-			this.selectAllToolStripMenuItem.Index=2;
-			this.selectAllToolStripMenuItem.Text="Select All";
-			this.selectAllToolStripMenuItem.Click+=new EventHandler(this.OnMenuItemClick);
+			this.contextMenu1.MenuItems.AddRange(new MenuItem[] {this.copyMenuItem,this.printMenuItem,this.selectAllMenuItem});
+			this.copyMenuItem.Index=0;
+			this.copyMenuItem.Shortcut=Shortcut.CtrlC;
+			this.copyMenuItem.Text="Copy";
+			this.copyMenuItem.Click+=new EventHandler(this.OnMenuItemClick);
+			this.printMenuItem.Index=1;
+			this.printMenuItem.Text="Print";
+			this.printMenuItem.Click+=new EventHandler(this.OnMenuItemClick);
+			this.selectAllMenuItem.Index=2;
+			this.selectAllMenuItem.Text="Select All";
+			this.selectAllMenuItem.Click+=new EventHandler(this.OnMenuItemClick);
 			this.BackColor=Color.White;
 			this.Controls.Add(this.browser);
 			this.Font=new Font("Courier New",10F);
@@ -392,11 +392,11 @@ namespace ixletor.MessageView
 		/// </summary>
 		private void ShowException(System.Exception ex)
 		{
-			MessageViewException csWrap=new MessageViewException(ex);
+			MessageViewException wrapped=new MessageViewException(ex);
 			try
 			{
-				ErrorLogger.Add(csWrap);
-				this.browser.Navigate("cid:show-exception:"+csWrap.ReferenceString,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument);
+				ErrorLogger.Add(wrapped);
+				this.browser.Navigate("cid:show-exception:"+wrapped.ReferenceString,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument);
 			}
 			catch {}
 		}
@@ -516,7 +516,7 @@ namespace ixletor.MessageView
 				// image, so each view holds at most one at a time.
 				if (this.style.GetBackgroundSource()!=null)
 				{
-					loadController.Remove(loadController[this.style.GetBackgroundSource()]);
+					ImageTracker.Remove(ImageTracker[this.style.GetBackgroundSource()]);
 				}
 				
 				if (value==null)
@@ -525,7 +525,7 @@ namespace ixletor.MessageView
 				}
 				else
 				{
-					this.style.SetBackgroundSource(loadController.Add(new ImageStream(value)));
+					this.style.SetBackgroundSource(ImageTracker.Add(new ImageStream(value)));
 				}
 				
 				base.BackgroundImage=value;
@@ -604,10 +604,10 @@ namespace ixletor.MessageView
 		{
 			try
 			{
-				IndexedMenuItem item=(IndexedMenuItem)sender;
+				CommandMenuItem item=(CommandMenuItem)sender;
 				// Sends the command to the command target saved when the context menu was last
 				// shown; before that it is null, and the click is quietly ignored.
-				this.commandTarget.Exec(ref ComConstants.MshtmlCommandGroup,item.AttachmentIndex,0L,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument);
+				this.commandTarget.Exec(ref ComConstants.MshtmlCommandGroup,item.CommandId,0L,ref MimeUtil.NoArgument,ref MimeUtil.NoArgument);
 			}
 			catch {}
 		}

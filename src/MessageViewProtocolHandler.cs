@@ -49,7 +49,7 @@ namespace ixletor.MessageView
 				switch(command)
 				{
 					case "load-mviewimag":
-						ImageStream image = (ImageStream)MessageView.loadController[szUrl.Substring(19)];
+						ImageStream image = (ImageStream)MessageView.ImageTracker[szUrl.Substring(19)];
 						image.ResetForReading();
 						dataStream = image;
 						mimeType = image.ContentType;

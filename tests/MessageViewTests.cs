@@ -121,11 +121,11 @@ namespace ixletor.MessageView.Tests
             {
                 Assert.Equal(1, image.Width);
                 // A view's own background is served until it is removed.
-                string key = MessageView.loadController.Add(new ImageStream(image));
+                string key = MessageView.ImageTracker.Add(new ImageStream(image));
                 Download("cid:load-mviewimag:" + key, out mimeType);
                 Assert.Equal("image/png", mimeType);
-                MessageView.loadController.Remove(MessageView.loadController[key]);
-                Assert.Null(MessageView.loadController[key]);
+                MessageView.ImageTracker.Remove(MessageView.ImageTracker[key]);
+                Assert.Null(MessageView.ImageTracker[key]);
             }
 
             Assert.Contains("could not be sent", DownloadText("cid:load-mresource:text/html:SendError.html", out mimeType));

@@ -5,13 +5,13 @@ namespace ixletor.MessageView
 	/// </summary>
 	internal class ChunkWriter
 	{
-		private System.IO.MemoryStream s;
+		private System.IO.MemoryStream output;
 
 		// true while the output is a fixed buffer rather than a stream that grows
 		private bool fixedSize;
 
 		// this block we are processing
-		private DecodedChunk onehold;
+		private DecodedChunk current;
 
 		// pool of blocks which are pending decoding later
 		private System.Collections.Queue pending = new System.Collections.Queue();
@@ -37,11 +37,11 @@ namespace ixletor.MessageView
 		private int SetOutput(System.IO.MemoryStream output, bool fixedSize)
 		{
 			// reset the vars
-			s = output;
+			this.output = output;
 			this.fixedSize = fixedSize;
 
 			// continue to output the block
-			if(onehold != null)
+			if(current != null)
 				return Write();
 
 			return 0;
@@ -53,7 +53,7 @@ namespace ixletor.MessageView
 		/// <param name="buffer">the buffer to write to</param>
 		/// <param name="offset">the start offset for the write</param>
 		/// <returns>the number of characters written</returns>
-		public int ProcessFrom(byte[] buffer, int offset)
+		public int SetOutput(byte[] buffer, int offset)
 		{
 			return SetOutput(new System.IO.MemoryStream(buffer, offset, buffer.Length-offset), true);
 		}
@@ -74,8 +74,8 @@ namespace ixletor.MessageView
 			}
 
 			// check we are ready for data
-			if(this.onehold == null)
-				this.onehold = chunk;
+			if(this.current == null)
+				this.current = chunk;
 			else
 				pending.Enqueue(chunk);
 
@@ -86,28 +86,28 @@ namespace ixletor.MessageView
 		private int Write()
 		{
 			// write any data left
-			int written = onehold.WriteTo(s, fixedSize);
+			int written = current.WriteTo(output, fixedSize);
 
-			// Stops at the first chunk that is not fully written and keeps it as onehold for the
+			// Stops at the first chunk that is not fully written and keeps it as current for the
 			// next SetOutput.
-			if(!onehold.HasRemaining)
+			if(!current.HasRemaining)
 			{
 				// clear for use
-				onehold = null;
+				current = null;
 
 				// keep writing queued blocks until one cannot be completely
 				// written or the queue is empty
 				while(pending.Count > 0)
 				{
-					onehold = (DecodedChunk)pending.Dequeue();
-					written += onehold.WriteTo(s, fixedSize);
+					current = (DecodedChunk)pending.Dequeue();
+					written += current.WriteTo(output, fixedSize);
 
 					// check we have stuff remaining
-					if(onehold.HasRemaining)
+					if(current.HasRemaining)
 						break;
 
 					// fully written, clear for use
-					onehold = null;
+					current = null;
 				}
 			}
 

@@ -39,7 +39,7 @@ namespace ixletor.MessageView
 			DecodedChunk b;
 			// Output held back from an earlier call is written first, so decoded bytes keep their
 			// order across blocks.
-			int written = writer.ProcessFrom(outputBuffer, outputOffset);
+			int written = writer.SetOutput(outputBuffer, outputOffset);
 
 			splitter.SetInput(inputBuffer, inputOffset, inputCount);
 

@@ -10,21 +10,20 @@ namespace ixletor.MessageView
 	/// </summary>
 	internal class HtmlOrPlainPartSelector : IDisplayPartSelector
 	{
-		public MimePart SelectDisplayPart(MimePart[] A_0)
+		public MimePart SelectDisplayPart(MimePart[] parts)
 		{
-			foreach (MimePart mimePart in A_0)
+			foreach (MimePart mimePart in parts)
 			{
 				if (mimePart == null)
 				{
 					continue;
 				}
-				string contentType = (string)(StructuredHeader)mimePart.ContentType;
+				string contentType = mimePart.ContentType;
 				if (contentType != "text/html" && contentType != "text/plain")
 				{
 					continue;
 				}
-				MimePart result = mimePart;
-				return result;
+				return mimePart;
 			}
 			return null;
 		}

@@ -17,9 +17,9 @@ namespace ixletor.MessageView
 			this.Length				= ((recordData==null)?0:Text.Length);
 			this.Position			= streamPosition;			
 		}
-		public MimeToken(string recordData, long streamPosition, int notbuflen) : this(recordData, streamPosition)
+		public MimeToken(string recordData, long streamPosition, int length) : this(recordData, streamPosition)
 		{
-			this.Length = notbuflen;
+			this.Length = length;
 		}
 
 		public static bool operator != (MimeToken A, MimeToken B)

@@ -8,15 +8,14 @@ namespace ixletor.MessageView
 	/// </summary>
 	internal class PlainTextPartSelector : IDisplayPartSelector
 	{
-		public MimePart SelectDisplayPart(MimePart[] A_0)
+		public MimePart SelectDisplayPart(MimePart[] parts)
 		{
-			foreach (MimePart mimePart in A_0)
+			foreach (MimePart mimePart in parts)
 			{
-				string contentType = (string)(StructuredHeader)mimePart.ContentType;
+				string contentType = mimePart.ContentType;
 				if (contentType == "text/plain")
 				{
-					MimePart result = mimePart;
-					return result;
+					return mimePart;
 				}
 			}
 			return null;

@@ -130,27 +130,27 @@ namespace ixletor.MessageView.Headers
 		protected string input;
 		protected int currentChar;
 		private int charIndex;
-		private int generalLength;
+		private int inputLength;
 
-		public Parser(string general)
+		public Parser(string input)
 		{
-			this.input = general;
-			this.generalLength = general.Length;
+			this.input = input;
+			this.inputLength = input.Length;
 		}
 
 		public int ReadChar()
 		{
-			if (charIndex < generalLength)
+			if (charIndex < inputLength)
 			{
 				return input[charIndex++];
 			}
 			return -1;
 		}
 
-		public int OutputStream()
+		public int PeekChar()
 		{
 			SkipWhitespace();
-			if (charIndex < generalLength)
+			if (charIndex < inputLength)
 			{
 				return input[charIndex];
 			}
@@ -161,10 +161,10 @@ namespace ixletor.MessageView.Headers
 		{
 			SkipWhitespace();
 
-			if (charIndex >= generalLength) return string.Empty;
+			if (charIndex >= inputLength) return string.Empty;
 
 			int sStart = charIndex;
-			while (charIndex < generalLength && IsAtomChar(input[charIndex]))	
+			while (charIndex < inputLength && IsAtomChar(input[charIndex]))	
 			{
 				charIndex++;
 			}
@@ -172,7 +172,7 @@ namespace ixletor.MessageView.Headers
 			string atom = input.Substring(sStart, charIndex - sStart);
 			SkipWhitespace();
 
-			if (OutputStream() == '.')
+			if (PeekChar() == '.')
 			{
 				charIndex++;
 				return atom + '.' + ReadDotAtom();
@@ -187,10 +187,10 @@ namespace ixletor.MessageView.Headers
 		{
 			SkipWhitespace();
 
-			if (charIndex >= generalLength) return string.Empty;
+			if (charIndex >= inputLength) return string.Empty;
 
 			int sStart = charIndex;
-			while (charIndex < generalLength && IsAtomCharSimple(input[charIndex]))	
+			while (charIndex < inputLength && IsAtomCharSimple(input[charIndex]))	
 			{
 				charIndex++;
 			}
@@ -202,7 +202,7 @@ namespace ixletor.MessageView.Headers
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			SkipWhitespace();
-			if (charIndex < generalLength && input[charIndex] == '\"')
+			if (charIndex < inputLength && input[charIndex] == '\"')
 			{
 				sb.Append(ReadQuotedString());
 			}
@@ -232,10 +232,10 @@ namespace ixletor.MessageView.Headers
 		{
 			SkipWhitespace();
 
-			if (charIndex >= generalLength) return string.Empty;
+			if (charIndex >= inputLength) return string.Empty;
 
 			int sStart = charIndex;
-			while (charIndex < generalLength && !char.IsWhiteSpace(input[charIndex]))	
+			while (charIndex < inputLength && !char.IsWhiteSpace(input[charIndex]))	
 			{
 				charIndex++;
 			}
@@ -245,9 +245,9 @@ namespace ixletor.MessageView.Headers
 		public string ReadQuoted(int quote)
 		{
 			int pos = ++charIndex;
-			if (charIndex >= generalLength) return string.Empty;
+			if (charIndex >= inputLength) return string.Empty;
 
-			while (charIndex < generalLength) 
+			while (charIndex < inputLength) 
 			{
 				currentChar = input[charIndex];
 				if (currentChar == quote) break;
@@ -258,17 +258,17 @@ namespace ixletor.MessageView.Headers
 				charIndex++;
 			}
 			// A backslash quotes the character after it; one at the very end stays as it is.
-			return Regex.Replace(input.Substring(pos, System.Math.Min(charIndex++, generalLength) - pos), @"\\(.)", "$1");
+			return Regex.Replace(input.Substring(pos, System.Math.Min(charIndex++, inputLength) - pos), @"\\(.)", "$1");
 		}
 
 		public bool ExpectChar(int expect, bool throwOnFail)
 		{
 			SkipWhitespace();
-			while ((charIndex < generalLength) && (input[charIndex] != expect))
+			while ((charIndex < inputLength) && (input[charIndex] != expect))
 			{
 				charIndex++;
 			}
-			if ((charIndex < generalLength) && (input[charIndex] == expect))
+			if ((charIndex < inputLength) && (input[charIndex] == expect))
 			{
 				charIndex++;
 				return true;
@@ -286,11 +286,11 @@ namespace ixletor.MessageView.Headers
 		public char ReadUntilAny(bool throwOnFail, params char[] expect)
 		{
 			SkipWhitespace();
-			while ((charIndex < generalLength) && (System.Array.IndexOf(expect, input[charIndex]) == -1))
+			while ((charIndex < inputLength) && (System.Array.IndexOf(expect, input[charIndex]) == -1))
 			{
 				charIndex++;
 			}
-			if ((charIndex < generalLength) && (System.Array.IndexOf(expect, input[charIndex]) > -1))
+			if ((charIndex < inputLength) && (System.Array.IndexOf(expect, input[charIndex]) > -1))
 			{
 				return input[charIndex++];
 			}
@@ -307,17 +307,17 @@ namespace ixletor.MessageView.Headers
 
 		protected void SkipWhitespace()
 		{
-			while (charIndex < generalLength && char.IsWhiteSpace(input[charIndex]))
+			while (charIndex < inputLength && char.IsWhiteSpace(input[charIndex]))
 			{
 				charIndex++;
 			}
 
-			if (charIndex >= generalLength) return;
+			if (charIndex >= inputLength) return;
 
 			if (input[charIndex] == '(')
 			{
 				int level = 0;
-				while (charIndex < generalLength)
+				while (charIndex < inputLength)
 				{
 					currentChar = input[charIndex];
 					if (currentChar == '(')	// descending
@@ -404,7 +404,7 @@ namespace ixletor.MessageView.Headers
 
 	internal class AddressParser : Parser
 	{
-		public AddressParser(string general) : base(general)
+		public AddressParser(string input) : base(input)
 		{
 		}
 		public string ReadDomainLiteral()
@@ -430,7 +430,7 @@ namespace ixletor.MessageView.Headers
 		public Address ParseAddress()
 		{
 			string phrase = ReadPhrase();
-			switch (OutputStream())
+			switch (PeekChar())
 			{
 				case ':':
 					ReadChar();
@@ -438,7 +438,7 @@ namespace ixletor.MessageView.Headers
 					return new Group(phrase, list);
 				case '<':
 				case '@':
-					return StepTwo(phrase);
+					return ReadMailbox(phrase);
 				case ',':
 					ReadChar();
 					return ParseAddress();
@@ -447,12 +447,12 @@ namespace ixletor.MessageView.Headers
 			}
 		}
 
-		private Mailbox StepTwo(string phrase)
+		private Mailbox ReadMailbox(string phrase)
 		{
 			switch (ReadChar())
 			{
 				case '<':
-					if (OutputStream() == '@') //expect a route
+					if (PeekChar() == '@') //expect a route
 					{
 						ReadRoute();
 					}
@@ -468,7 +468,7 @@ namespace ixletor.MessageView.Headers
 
 		private Mailbox ReadMailbox()
 		{
-			return StepTwo(ReadPhrase());
+			return ReadMailbox(ReadPhrase());
 		}
 
 		private string ReadAddressSpec()
@@ -492,7 +492,7 @@ namespace ixletor.MessageView.Headers
 		private string ReadDomainOrLiteral()
 		{
 			SkipWhitespace();
-			if (OutputStream() == '[')
+			if (PeekChar() == '[')
 			{
 				return ReadDomainLiteral();
 			}
@@ -502,7 +502,7 @@ namespace ixletor.MessageView.Headers
 		private string ReadLocalPart()
 		{
 			SkipWhitespace();
-			if (OutputStream() == '\"')
+			if (PeekChar() == '\"')
 			{
 				return ReadQuotedString();
 			}
@@ -563,7 +563,7 @@ namespace ixletor.MessageView.Headers
 
 		private string ReadAttributeValue()
 		{
-			if (OutputStream() == '\"')
+			if (PeekChar() == '\"')
 			{
 				return ReadQuotedString();
 			}

@@ -11,9 +11,9 @@ namespace ixletor.MessageView.Headers
 		private static ContentDispositionHeader empty;
 		private ContentDispositionType contentDispositionType = ContentDispositionType.Other;
 
-		internal ContentDispositionHeader(string general)
+		internal ContentDispositionHeader(string input)
 		{
-			AddressParser tokenizer = new AddressParser(general);
+			AddressParser tokenizer = new AddressParser(input);
 			base.value = tokenizer.ReadAtom();
 			try
 			{ 

@@ -43,7 +43,7 @@ namespace ixletor.MessageView.Storage
                     Stream _temp = new TempFileStream(Id);
                     // Only bytes up to Position are copied, as GetBuffer returns the whole array
                     // including unused capacity.
-                    _temp.Write(((MemoryBackedStream)inner).GetBuffer2(), 0, (int)inner.Position);
+                    _temp.Write(((MemoryBackedStream)inner).GetBuffer(), 0, (int)inner.Position);
 
                     inner = _temp;
                 }
@@ -112,7 +112,7 @@ namespace ixletor.MessageView.Storage
             isDetached = true;
         }
 
-        public byte[] GetBuffer2()
+        public byte[] GetBuffer()
         {
             return(((MemoryStream)(inner)).GetBuffer());
         }

@@ -90,11 +90,11 @@ namespace ixletor.MessageView
 			this.securityPlugin = securityPlugin;
 			try
 			{
-				LineSource blMimeDataDecoder = new LineSource(stream, this.encodedStore.Create(this));
-				MimeTokenReader tokenReader = new MimeTokenReader(blMimeDataDecoder);
+				LineSource lineSource = new LineSource(stream, this.encodedStore.Create(this));
+				MimeTokenReader tokenReader = new MimeTokenReader(lineSource);
 				this.ParseMessage(tokenReader);
 				// The decoder's flag is read only after the whole message has been parsed.
-				this.decodeFlag = blMimeDataDecoder.CloseCopy();
+				this.decodeFlag = lineSource.CloseCopy();
 				this.body.Finish();
 			}
 			catch (ArgumentException)
@@ -109,13 +109,13 @@ namespace ixletor.MessageView
 
 		/// <summary>
 		/// Builds a message nested as a part of a parent message, sharing the parent's token
-		/// reader. Headers come from A_3 rather than DefaultHeaders.
+		/// reader. Its headers are the ones given, not DefaultHeaders.
 		/// </summary>
-		internal MimeMessageRFC822(MimeMessageRFC822 A_0, MimePart A_1, MimeTokenReader A_2, MimeHeaderSet A_3) : base(A_0, A_1, A_2, A_3)
+		internal MimeMessageRFC822(MimeMessageRFC822 message, MimePart parent, MimeTokenReader reader, MimeHeaderSet headers) : base(message, parent, reader, headers)
 		{
 			try
 			{
-				this.ParseMessage(A_2);
+				this.ParseMessage(reader);
 			}
 			catch (Exception ex)
 			{
@@ -130,7 +130,6 @@ namespace ixletor.MessageView
 		/// </summary>
 		internal override Stream GetOriginalStream()
 		{
-			Stream result;
 			try
 			{
 				if (!this.originalStreamCache.Contains(this))
@@ -139,17 +138,14 @@ namespace ixletor.MessageView
 				}
 				if (base.messageRoot == this)
 				{
-					result = this.originalStreamCache.OpenStream(this);
-					return result;
+					return this.originalStreamCache.OpenStream(this);
 				}
-				result = base.GetDecodingRangeStream(this.originalStreamCache.OpenStream(this));
-				return result;
+				return base.GetDecodingRangeStream(this.originalStreamCache.OpenStream(this));
 			}
 			catch
 			{
 			}
-			result = null;
-			return result;
+			return null;
 		}
 
 		public bool ContainsMimePart(string contentID)
@@ -171,14 +167,11 @@ namespace ixletor.MessageView
 		/// </summary>
 		internal override MimePart GetDisplayPart(IDisplayPartSelector selector)
 		{
-			MimePart result;
 			if (base.messageRoot == this)
 			{
-				result = this.body.GetDisplayPart(selector);
-				return result;
+				return this.body.GetDisplayPart(selector);
 			}
-			result = null;
-			return result;
+			return null;
 		}
 
 		internal override MimePart GetMimePartForContentID(string contentID)
@@ -295,20 +288,20 @@ namespace ixletor.MessageView
 		/// Parsing the headers must come first, because the body parser consumes the tokens that
 		/// follow them. The casts assume the header set returns these exact types.
 		/// </summary>
-		private void ParseMessage(MimeTokenReader A_0)
+		private void ParseMessage(MimeTokenReader reader)
 		{
-			MimeHeaderSet xVar = A_0.ReadBlock();
-			this.body = this.ParseSubPart(A_0, xVar);
+			MimeHeaderSet headers = reader.ReadBlock();
+			this.body = this.ParseSubPart(reader, headers);
 			// The message's own text runs from its first header line to the end of its body.
-			this.bodyStart = xVar.SourceOffset;
+			this.bodyStart = headers.SourceOffset;
 			this.bodyEnd = this.body.bodyEnd;
-			this.from = (AddressCollection)xVar.GetHeaderValue("from");
-			this.to = (AddressCollection)xVar.GetHeaderValue("to");
-			this.subject = (string)xVar.GetHeaderValue("subject");
-			this.date = (DateTime)xVar.GetHeaderValue("date");
-			this.cc = (AddressCollection)xVar.GetHeaderValue("cc");
-			this.bcc = (AddressCollection)xVar.GetHeaderValue("bcc");
-			this.replyTo = (AddressCollection)xVar.GetHeaderValue("reply-to");
+			this.from = (AddressCollection)headers.GetHeaderValue("from");
+			this.to = (AddressCollection)headers.GetHeaderValue("to");
+			this.subject = (string)headers.GetHeaderValue("subject");
+			this.date = (DateTime)headers.GetHeaderValue("date");
+			this.cc = (AddressCollection)headers.GetHeaderValue("cc");
+			this.bcc = (AddressCollection)headers.GetHeaderValue("bcc");
+			this.replyTo = (AddressCollection)headers.GetHeaderValue("reply-to");
 			ArrayList arrayList = new ArrayList();
 			// Attachments are collected once at parse time. Later changes to the body are not
 			// reflected in the collection.

@@ -27,7 +27,7 @@ namespace ixletor.MessageView
 		{
 			if (value == null) return null;
 			items.Add(lastEntry = new CacheEntry(value));
-			return lastEntry.key;
+			return lastEntry.Key;
 		}
 
 		public virtual void Remove(object value)
@@ -51,7 +51,7 @@ namespace ixletor.MessageView
 			{
 				foreach (CacheEntry entry in items)
 				{
-					if (entry.key == key)
+					if (entry.Key == key)
 					{
 						items.Remove(entry);
 						return;
@@ -68,7 +68,7 @@ namespace ixletor.MessageView
 				{
 					foreach (CacheEntry entry in items)
 					{
-						if (entry.key == key) return entry.Value;
+						if (entry.Key == key) return entry.Value;
 					}
 				}
 				return null;
@@ -145,18 +145,18 @@ namespace ixletor.MessageView
 	internal class CacheEntry
 	{
 		public object Value;
-		public string key;
+		public string Key;
 
 		public CacheEntry(object value, string key)
 		{
 			this.Value = value;
-			this.key = key;
+			this.Key = key;
 		}
 
 		public CacheEntry(object value)
 		{
 			this.Value = value;
-			this.key = Guid.NewGuid().ToString("N");
+			this.Key = Guid.NewGuid().ToString("N");
 		}
 	}
 }

@@ -359,7 +359,7 @@ namespace ixletor.MessageView
 				string extension = new System.IO.FileInfo(file).Extension.ToLower();
 				foreach(CacheEntry record in extensionRecords)
 				{	
-					if (record.key == extension)
+					if (record.Key == extension)
 					{
 						bmp = (Bitmap)record.Value;
 						break;

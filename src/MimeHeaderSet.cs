@@ -15,10 +15,7 @@ namespace ixletor.MessageView {
         /// tables.
         /// </summary>
         public HeaderField(string line) {
-            string text = line;
-            string[] parts;
-            char[] separators = new char[1]; separators[0] = ':';
-            parts = text.Split(separators, 2);
+            string[] parts = line.Split(new char[] { ':' }, 2);
             this.Name = parts[0].Trim().ToLower();
             this.Value = parts[1].Trim();
         }
@@ -57,11 +54,9 @@ namespace ixletor.MessageView {
             if (this.GetHeaderValue("content-type") != null) {
                 return (ContentTypeHeader)(this.values["content-type"] = this.GetHeaderValue("content-type"));
             }
-            ListDictionary cache = this.values;
-            string key = "content-type";
-            object header = ContentTypeHeader.ForPart(part);
-            cache[key] = header;
-            return (ContentTypeHeader)header;
+            ContentTypeHeader header = ContentTypeHeader.ForPart(part);
+            this.values["content-type"] = header;
+            return header;
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace ixletor.MessageView.MimeParts.Multipart {
 		public override Stream GetStream() {
 			// The returned stream covers only bodyStart through bodyEnd of the root's original
 			// stream, not a re-encoded copy.
-			return new BufferedRangeStream(((MimePart)messageRoot).GetOriginalStream(), bodyStart, bodyEnd);
+			return new BufferedRangeStream(messageRoot.GetOriginalStream(), bodyStart, bodyEnd);
 		}
 
 		/// <summary>
